@@ -1,0 +1,75 @@
+using UnityEngine;
+
+public class RewardItem : MonoBehaviour 
+{
+	[SerializeField]
+	private GameObject highlightBackground;
+	[SerializeField]
+	private GameObject iconParent;
+	[SerializeField]
+	private SpriteText description;
+	[SerializeField]
+	private SpriteText title;
+	[SerializeField]
+	private GameObject todayTitle;
+	[SerializeField]
+	private GameObject checkin;
+
+	public void UpdateItem(GameObject reward, bool today, bool isCheckin)
+	{
+		checkin.SetActive(isCheckin);
+		
+		highlightBackground.SetActive(today);
+		
+		todayTitle.SetActive(today);
+		title.gameObject.SetActive(!today);
+		
+		description.text = getRewardName(reward);
+		
+		GameObject icon = getIcon(reward);
+		icon.transform.parent = iconParent.transform;
+		icon.transform.localPosition = Vector3.zero;
+		icon.GetComponent<MeshRenderer>().enabled = true;
+	}
+	
+	public void Checkin()
+	{
+		checkin.SetActive(true);
+		highlightBackground.SetActive(false);
+	}
+	
+	private GameObject getIcon(GameObject gObject)
+	{
+		StoreItem storeICon = gObject.GetComponent<StoreItem>();
+		if(storeICon)
+		{
+			return (GameObject)Instantiate(storeICon.Icon);
+		}
+		
+		CurrencyReward currency = gObject.GetComponent<CurrencyReward>();
+		if(currency)
+		{
+			return (GameObject)Instantiate(currency.icon);
+		}
+		
+		return new GameObject();
+	}
+	
+	private string getRewardName(GameObject gObject)
+	{
+		StoreItem storeICon = gObject.GetComponent<StoreItem>();
+		if(storeICon)
+		{
+			return storeICon.ItemName;
+		}
+		
+		CurrencyReward currency = gObject.GetComponent<CurrencyReward>();
+		if(currency)
+		{
+			return currency.itemName;
+		}
+		
+		return string.Empty;
+	}
+
+}
