@@ -124,6 +124,8 @@ public class DailyRewardsPopup : MonoBehaviour
                 GameState.Instance.DRConsecutiveRewards = td + GameState.Instance.DaysLeftInCheckinYear;
             }
         }
+        else if (td - tDay > 6)
+            GameState.Instance.DRConsecutiveRewards = -1;
         else
             GameState.Instance.DRConsecutiveRewards = td - tDay;
 

@@ -302,6 +302,8 @@ public class GameState
 
 		isTutorialActive = GetBool(SaveKey.IsTutorialActive,true);
 		zenModeActive = GetBool(SaveKey.ZenModeActive,false);
+		currentGear[0] = (StoreItem.Gear)GetInt(SaveKey.CurrentGear0);
+		currentGear[1] = (StoreItem.Gear)GetInt(SaveKey.CurrentGear1);
 		
 		// On a version change, a player who already bought 10 or more gear is granted GearBought2.
 		// This runs before InitializeObjectives, which then reloads that flag from storage. The

@@ -5,6 +5,17 @@ using System.Collections.Generic;
 public class GameWorld : MonoBehaviour
 {
 	public delegate void GameWorldEventHandler();
+
+	/// <summary>
+	/// The indices that GameplayScene gives the panels named "GameplayPanel" and "SaveMePanel" (the
+	/// revive prompt) under its UIPanelManager.
+	/// </summary>
+	public static class PanelName
+	{
+		public const int GameplayPanel = 1;
+		public const int ReviveMePanel = 2;
+	}
+
 	public static event GameWorldEventHandler startTutorialStage;
 	public static void FireEventStartTutorialStage()
 	{

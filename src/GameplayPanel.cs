@@ -275,13 +275,13 @@ public class GameplayPanel : MonoBehaviour
             {
                 SuperBoost.SetActiveRecursively(true);
                 SuperBoost.transform.position = new Vector3(0, 10, 0.0f);
-                Adventurer.Instance.hasSuperParagliderAvailable = true;
+                Adventurer.Instance.hasParagliderAvailable = true;
             }
             else if (gameState.SuperHeadStartCount > 0 && !gameState.ZenModeActive)
             {
                 MegaBoost.SetActiveRecursively(true);
                 MegaBoost.transform.position = new Vector3(0, 10, 0.0f);
-                Adventurer.Instance.hasParagliderAvailable = true;
+                Adventurer.Instance.hasSuperParagliderAvailable = true;
             }
             Invoke("HideBoostButtons", 5);
             chopper.OnRefuelComplete();
@@ -634,7 +634,7 @@ public class GameplayPanel : MonoBehaviour
         {
             if (finalScore >= SingleRunObjectiveScores[i])
             {
-                GameState.SaveKey nextScoreKey = (GameState.SaveKey)((int)GameState.SaveKey.HeadStart + i);
+                GameState.SaveKey nextScoreKey = (GameState.SaveKey)((int)GameState.SaveKey.SingleScore0 + i);
                 gameState.SetIsObjectiveEarned(nextScoreKey, true);
             }
         }
@@ -654,7 +654,7 @@ public class GameplayPanel : MonoBehaviour
         {
             if (gameState.TotalCoins >= TotalCoinsObjectives[i])
             {
-                GameState.SaveKey totalCoinsKey = (GameState.SaveKey)((int)GameState.SaveKey.CoinCollector + i);
+                GameState.SaveKey totalCoinsKey = (GameState.SaveKey)((int)GameState.SaveKey.TotalCoins0 + i);
                 gameState.SetIsObjectiveEarned(totalCoinsKey, true);
             }
             else

@@ -42,7 +42,7 @@ public class ModifyTextIf : MonoBehaviour
 		}
 	}
 	
-	void onEnable()
+	void OnEnable()
 	{
 		if (textIsLocKey)
 		{

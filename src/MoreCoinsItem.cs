@@ -16,8 +16,8 @@ public class MoreCoinsItem : MonoBehaviour {
         "com.f84games.survivalrun.grubpack3",
         "com.f84games.survivalrun.grubpack4",
         "com.f84games.survivalrun.grubpack5",
-        "com.f84games.survivalrun.cloner0",
-        "com.f84games.survivalrun.cloner1",
+        "com.lanvadex.survivalrun.cloner0",
+        "com.lanvadex.survivalrun.cloner1",
         "com.f84games.survivalrun.rib3",
         "com.fortumo.survivalrun.coins",
         "com.fortumo.survivalrun.grubs"

@@ -1,0 +1,165 @@
+using System;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+
+/// <summary>
+/// The Player's command handling, one command a line (tap, type, swipe, key, wait, quit), as the
+/// console program and the tests feed it. Each command returns one status line: current panel,
+/// coins (banked, and this run's), grubs, score, distance and the adventurer's movement state.
+/// </summary>
+public class PlayerConsole
+{
+	// Length of a swipe in pixels (the input manager needs more than 30).
+	public const float SwipeLength = 200f;
+
+	public bool QuitRequested { get; private set; }
+
+	/// <summary>
+	/// Starts the program as a phone would: data folder, a fresh engine, the scenes, scene 0.
+	/// dataDir null: GAME_DATA_DIR, else ./PlayerData.
+	/// </summary>
+	public static PlayerConsole Boot(string dataDir = null)
+	{
+		if (string.IsNullOrEmpty(dataDir))
+			dataDir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+		if (string.IsNullOrEmpty(dataDir))
+			dataDir = Path.Combine(Directory.GetCurrentDirectory(), "PlayerData");
+		Directory.CreateDirectory(dataDir);
+		Host.Reset();
+		Host.PersistentDataPath = dataDir;
+		Scenes.Register();
+		Host.Start();
+		return new PlayerConsole();
+	}
+
+	/// <summary>Runs one command line and returns the status line (an error line for a bad command).</summary>
+	public string Execute(string line)
+	{
+		string error = Run(line == null ? "quit" : line.Trim());
+		string status = Status();
+		return error == null ? status : error + " | " + status;
+	}
+
+	private string Run(string line)
+	{
+		if (line.Length == 0 || line.StartsWith("#"))
+			return null;
+		string[] parts = line.Split(new[] { ' ', '\t' }, 2, StringSplitOptions.RemoveEmptyEntries);
+		string command = parts[0].ToLowerInvariant();
+		string argument = parts.Length > 1 ? parts[1].Trim() : "";
+		switch (command)
+		{
+		case "tap":
+			return Tap(argument);
+		case "type":
+			return TypeText(argument);
+		case "swipe":
+			return Swipe(argument);
+		case "key":
+			return Key(argument);
+		case "wait":
+			float seconds;
+			if (!float.TryParse(argument, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds) || seconds < 0f)
+				return "error: wait needs seconds";
+			Host.Run(seconds);
+			return null;
+		case "quit":
+			Quit();
+			return null;
+		default:
+			return "error: unknown command " + command;
+		}
+	}
+
+	public void Quit()
+	{
+		if (!QuitRequested)
+			Host.Quit();
+		QuitRequested = true;
+	}
+
+	/// <summary>
+	/// Taps the kit control on the active object of that name; without one, sends the name as a
+	/// message to the current panel, as the button wired to it would.
+	/// </summary>
+	private string Tap(string name)
+	{
+		if (name.Length == 0)
+			return "error: tap needs a name";
+		GameObject control = GameObject.Find(name);
+		if (control != null && (control.GetComponent<UIButton>() != null || control.GetComponent<UITextField>() != null))
+		{
+			if (!UITap.Tap(control))
+				return "tap: " + name + " did not take the tap";
+			return null;
+		}
+		UIPanelBase panel = UIPanelManager.instance != null ? UIPanelManager.instance.CurrentPanel : null;
+		if (panel == null)
+			return "error: no control or panel for " + name;
+		panel.gameObject.SendMessage(name, SendMessageOptions.DontRequireReceiver);
+		return null;
+	}
+
+	private string TypeText(string argument)
+	{
+		string[] parts = argument.Split(new[] { ' ', '\t' }, 2, StringSplitOptions.RemoveEmptyEntries);
+		if (parts.Length == 0)
+			return "error: type needs a name";
+		GameObject field = GameObject.Find(parts[0]);
+		if (!UITap.Type(field, parts.Length > 1 ? parts[1] : ""))
+			return "error: no text field " + parts[0];
+		return null;
+	}
+
+	/// <summary>
+	/// Button down at the screen centre for a frame, moved 200 px that way the next frame with
+	/// the button held, released the frame after.
+	/// </summary>
+	private string Swipe(string direction)
+	{
+		Vector3 delta;
+		switch (direction.ToLowerInvariant())
+		{
+		case "up": delta = new Vector3(0f, SwipeLength, 0f); break;
+		case "down": delta = new Vector3(0f, -SwipeLength, 0f); break;
+		case "left": delta = new Vector3(-SwipeLength, 0f, 0f); break;
+		case "right": delta = new Vector3(SwipeLength, 0f, 0f); break;
+		default: return "error: swipe up|down|left|right";
+		}
+		Vector3 centre = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+		Host.SetMouse(centre, true);
+		Host.Step();
+		Host.SetMouse(centre + delta, true);
+		Host.Step();
+		Host.SetMouse(centre + delta, false);
+		Host.Step();
+		return null;
+	}
+
+	private string Key(string name)
+	{
+		KeyCode key;
+		if (!Enum.TryParse(name, true, out key))
+			return "error: unknown key " + name;
+		Host.SetKey(key, true);
+		Host.Step();
+		Host.SetKey(key, false);
+		Host.Step();
+		return null;
+	}
+
+	public string Status()
+	{
+		string panel = "-";
+		if (UIPanelManager.instance != null && UIPanelManager.instance.CurrentPanel != null)
+			panel = UIPanelManager.instance.CurrentPanel.name;
+		if (panel == "-")
+			return "panel=- (loading)";
+		GameState state = GameState.Instance;
+		string movement = Adventurer.Instance != null ? Adventurer.Instance.movementState.ToString() : "-";
+		return string.Format(CultureInfo.InvariantCulture,
+			"panel={0} coins={1} runCoins={2} grubs={3} score={4} distance={5} state={6}",
+			panel, state.Coins, state.CurrentCoins, state.GrubCount, state.CurrentScore, state.CurrentDistance, movement);
+	}
+}
