@@ -69,6 +69,7 @@ public static partial class GameplayScene
 		GameObject musicPlayer = new GameObject("Music Player");
 		musicPlayer.AddComponent<AudioSource>();
 		musicPlayer.AddComponent<AudioSource>();
+		musicManager.Sources = musicPlayer.GetComponents<AudioSource>();
 		roots.Add(musicPlayer);
 
 		// Hero, chopper, world, coins, input.
@@ -102,6 +103,8 @@ public static partial class GameplayScene
 
 		// The menus.
 		roots.Add(BuildPanels());
+		BuildOffers(roots[roots.Count - 1], roots);
+		BuildUi(GameObject.Find("UIPanelManager"));
 
 		Placeholders.Fill(roots.ToArray());
 	}

@@ -83,16 +83,22 @@ public static partial class GameplayScene
 
 		// Inclines: the slope runs down at the incline angle; the world is tilted to level it.
 		Vector3 slope = new Vector3(0f, -InclineSin, InclineCos) * (l / 2f);
-		StageChange("InclineStartPrefabs", "Start", new[] { Entry(l), Exit(l) }, PlatformPiece.PlatformType.Straight).IsInclineStart = true;
-		StageChange("InclineEndPrefabs", "End", new[] { Entry(l), Exit(l) }, PlatformPiece.PlatformType.Straight);
+		// The start's box reaches its exit, where the world tilts on leaving it; the end's box is
+		// low and reaches its entry, where a sliding hero meets it and the world levels again.
+		StageChange("InclineStartPrefabs", "Start", new[] { Entry(l), Exit(l) }, PlatformPiece.PlatformType.Straight,
+			new Vector3(0f, 1f, 0f), new Vector3(4f, 6f, l)).IsInclineStart = true;
+		StageChange("InclineEndPrefabs", "End", new[] { Entry(l), Exit(l) }, PlatformPiece.PlatformType.Straight,
+			new Vector3(0f, 0.5f, 0f), new Vector3(4f, 3f, l));
 		Piece("InclinePrefabs", PlatformPiece.PlatformType.Incline, new[] { -slope, slope });
 		Piece("InclineLeftPrefabs", PlatformPiece.PlatformType.InclineLedgeLeft, new[] { -slope, slope });
 		Piece("InclineRightPrefabs", PlatformPiece.PlatformType.InclineLedgeRight, new[] { -slope, slope });
 
 		// Base jumps: the drop runs straight down; the world is turned to make it the way ahead.
 		Vector3 down = new Vector3(0f, -l / 2f, 0f);
-		StageChange("BaseJumpStartPrefabs", "BaseStart", new[] { Entry(l), Exit(l) }, PlatformPiece.PlatformType.Straight);
-		StageChange("BaseJumpEndPrefabs", "BaseEnd", new[] { -down, new Vector3(0f, 0f, 0f) }, PlatformPiece.PlatformType.StraightNoCoins);
+		StageChange("BaseJumpStartPrefabs", "BaseStart", new[] { Entry(l), Exit(l) }, PlatformPiece.PlatformType.Straight,
+			new Vector3(0f, 1f, 0f), new Vector3(4f, 6f, l));
+		StageChange("BaseJumpEndPrefabs", "BaseEnd", new[] { -down, new Vector3(0f, 0f, 0f) }, PlatformPiece.PlatformType.StraightNoCoins,
+			new Vector3(0f, l / 4f, 0f), new Vector3(4f, l / 2f, 4f));
 		Piece("BaseJumpStraightPrefabs", PlatformPiece.PlatformType.BaseJumpStraight, new[] { -down, down });
 		Piece("BaseJumpWaterfallPrefabs", PlatformPiece.PlatformType.StraightNoCoins, new[] { -down, down });
 		Piece("BaseJumpDoublePrefabs", PlatformPiece.PlatformType.StraightNoCoins, new[] { -down, down },
@@ -146,7 +152,8 @@ public static partial class GameplayScene
 		GameObject go = Item(field);
 		go.tag = "Power";
 		BoxCollider box = go.AddComponent<BoxCollider>();
-		box.size = new Vector3(1.5f, 1.5f, 1.5f);
+		// Tall enough to reach a running hero from the 2.55 height power-ups float at.
+		box.size = new Vector3(1.5f, 3f, 1.5f);
 		PowerUp powerUp = go.AddComponent<PowerUp>();
 		powerUp.PowerUpType = type;
 	}
@@ -179,11 +186,16 @@ public static partial class GameplayScene
 	/// <summary>A stage-change piece: its root carries the tag and the trigger box over the whole piece.</summary>
 	static PlatformPiece StageChange(string field, string tag, Vector3[] connections, PlatformPiece.PlatformType type)
 	{
+		return StageChange(field, tag, connections, type, new Vector3(0f, 1f, 0f), new Vector3(4f, 6f, 4f));
+	}
+
+	static PlatformPiece StageChange(string field, string tag, Vector3[] connections, PlatformPiece.PlatformType type, Vector3 center, Vector3 size)
+	{
 		PlatformPiece piece = Piece(field, type, connections);
 		piece.gameObject.tag = tag;
 		BoxCollider collider = piece.gameObject.AddComponent<BoxCollider>();
-		collider.center = new Vector3(0f, 1f, 0f);
-		collider.size = new Vector3(4f, 6f, 4f);
+		collider.center = center;
+		collider.size = size;
 		piece.BoxColliders = new BoxCollider[] { collider };
 		if (tag == "Enter")
 			Child(piece.gameObject, "EnterCollider", Vector3.zero);

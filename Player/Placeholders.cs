@@ -30,7 +30,7 @@ public static class Placeholders
 		{ "StorePanel.IconMarkers", 2 },
 		{ "MainMenuPanel.MusicSources", 4 },		// 2 of its own + the "Music Player" sources
 		{ "OptionsPanel.MusicSources", 4 },
-		{ "ObjectiveItem.Icons", 2 },
+		{ "ObjectiveItem.Icons", 4 },		// 0 = not earned, then the icon indices 1-3
 		{ "CollectibleSpawner.ColorMaterials", 3 },
 	};
 

@@ -80,17 +80,25 @@ public class PlayerConsole
 	}
 
 	/// <summary>
-	/// Taps the kit control on the active object of that name; without one, sends the name as a
-	/// message to the current panel, as the button wired to it would.
+	/// Taps the kit control on the active object of that name (`tap NAME X`: with the finger at
+	/// world x X, e.g. on one side of a buy bar); without one, sends the name as a message to the
+	/// current panel, as the button wired to it would.
 	/// </summary>
 	private string Tap(string name)
 	{
 		if (name.Length == 0)
 			return "error: tap needs a name";
 		GameObject control = GameObject.Find(name);
+		float x = float.NaN;
+		int space = name.LastIndexOf(' ');
+		if (control == null && space > 0 && float.TryParse(name.Substring(space + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out x))
+			control = GameObject.Find(name.Substring(0, space).TrimEnd());
 		if (control != null && (control.GetComponent<UIButton>() != null || control.GetComponent<UITextField>() != null))
 		{
-			if (!UITap.Tap(control))
+			Vector3 point = control.transform.position;
+			if (!float.IsNaN(x))
+				point.x = x;
+			if (!UITap.Tap(control, point))
 				return "tap: " + name + " did not take the tap";
 			return null;
 		}

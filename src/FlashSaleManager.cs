@@ -204,7 +204,7 @@ public class FlashSaleManager : MonoBehaviour {
 
 	private void updateFlashSalePopupText()
 	{
-		if(!currentSale) {
+		if(!currentSale || !currentSale.started) {
 			return;
 		}
 		

@@ -521,7 +521,7 @@ public class GameplayPanel : MonoBehaviour
 			AudioMgr.Instance.getVoSource.Play();
 			MusicMgr.Play(MusicMgr.audioTag);
 			
-			foreach(GameObject go in ObjSnd3d)
+			foreach(GameObject go in ObjSnd3d ?? new GameObject[0])
 			{
 				AudioSource g = go.GetComponent<AudioSource>();
 				if((bool)g)
@@ -1050,6 +1050,8 @@ public class GameplayPanel : MonoBehaviour
 		PayCode = EnumPay.Null;
 		isPaused = true;
 		OnPausePressed();
+		IsBuyCoins.transform.localPosition = new Vector3(1000,1000,-12);
+		IsBuyGrubs.transform.localPosition = new Vector3(1000,1000,-12);
         GameState.Instance.DisplayInGameNotification(GameState.GameNotification.IAPErrorNote);
 	}
 	

@@ -7,8 +7,8 @@ using UnityEngine;
 /// The game's string table. Texts are looked up by key with Get; a key missing from the table is
 /// returned as it is. The table is the tab-separated file Localization.txt (one "key&lt;TAB&gt;text"
 /// a line) shipped beside the game's assembly. When no Localization is in the scene, the first use
-/// of instance creates one. Texts that show the table subscribe to onLanguageChanged, raised when
-/// the table of another language replaces the current one.
+/// of instance creates one. Setting currentLanguage loads that language's table; when it replaces
+/// another, onLanguageChanged is raised and every object is sent the "OnLocalize" message.
 /// </summary>
 public class Localization : MonoBehaviour
 {
@@ -50,6 +50,10 @@ public class Localization : MonoBehaviour
 		{
 			LoadIfNeeded();
 			return mLanguage;
+		}
+		set
+		{
+			Load(value);
 		}
 	}
 	
@@ -114,9 +118,18 @@ public class Localization : MonoBehaviour
 		mStrings = strings;
 		mLanguage = language;
 		
-		if (previousLanguage != null && previousLanguage != language && onLanguageChanged != null)
+		if (previousLanguage != null && previousLanguage != language)
 		{
-			onLanguageChanged();
+			if (onLanguageChanged != null)
+			{
+				onLanguageChanged();
+			}
+			
+			// Texts that localize themselves by message hear it too.
+			foreach (GameObject go in FindObjectsOfType(typeof(GameObject)))
+			{
+				go.SendMessage("OnLocalize", this, SendMessageOptions.DontRequireReceiver);
+			}
 		}
 	}
 }

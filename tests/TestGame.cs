@@ -146,6 +146,10 @@ public static class TestGame
 					((IDictionary)copy).Add(entry.Key, entry.Value);
 			return copy;
 		}
+		// Other collections (the popup queue's Queue<T>, sets) are copied through their
+		// IEnumerable<T> constructor.
+		if (value is ICollection && value.GetType().IsGenericType)
+			return Activator.CreateInstance(value.GetType(), value);
 		return value;
 	}
 }

@@ -138,13 +138,13 @@ public class UIButton : SpriteRoot, IUIObject
 		inputDelegate -= del;
 	}
 
-	// The host's tap (UITap): press, release, tap.
-	internal void Tap()
+	// The host's tap (UITap) at a world point of the control: press, release, tap.
+	internal void Tap(Vector3 point)
 	{
 		POINTER_INFO ptr = new POINTER_INFO();
 		ptr.targetObj = this;
 		ptr.activeTime = Time.realtimeSinceStartup;
-		ptr.ray.origin = transform.position;
+		ptr.ray.origin = point;
 
 		SetControlState(CONTROL_STATE.CONTROL_STATE_PUSHED, false);
 		Deliver(ref ptr, POINTER_INFO.INPUT_EVENT.PRESS);

@@ -812,10 +812,12 @@ namespace UnityEngine
 			}
 		}
 
+		// As Unity: a behaviour enabled during the pass gets its first call the next frame.
 		private static void CallAll(string name)
 		{
-			foreach (MonoBehaviour mb in behaviours.ToArray())
-				if (mb.live && mb.started && !mb.destroyed)
+			List<MonoBehaviour> due = behaviours.FindAll(mb => mb.live && mb.started && !mb.destroyed);
+			foreach (MonoBehaviour mb in due)
+				if (mb.live && !mb.destroyed)
 					CallLifecycle(mb, name);
 		}
 

@@ -42,6 +42,23 @@ namespace UnityEngine
 			return Engine.Clone(original);
 		}
 
+		// The active objects in the scene of that type (GameObjects, or components on active objects).
+		public static Object[] FindObjectsOfType(System.Type type)
+		{
+			System.Collections.Generic.List<Object> found = new System.Collections.Generic.List<Object>();
+			foreach (GameObject go in Engine.SceneObjects())
+			{
+				if (!go.activeInHierarchy)
+					continue;
+				if (type.IsInstanceOfType(go))
+					found.Add(go);
+				foreach (Component c in go.components)
+					if (type.IsInstanceOfType(c))
+						found.Add(c);
+			}
+			return found.ToArray();
+		}
+
 		internal Object ShallowCopy()
 		{
 			Object copy = (Object)MemberwiseClone();

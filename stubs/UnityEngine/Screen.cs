@@ -1,9 +1,10 @@
-// Stand-in for the Unity engine's Screen: a fixed 1280 x 720 landscape screen.
+// Stand-in for the Unity engine's Screen: a fixed 640 x 960 portrait phone screen (the 2:3 the
+// game is laid out for).
 namespace UnityEngine
 {
 	public static class Screen
 	{
-		public static int width { get; internal set; } = 1280;
-		public static int height { get; internal set; } = 720;
+		public static int width { get; internal set; } = 640;
+		public static int height { get; internal set; } = 960;
 	}
 }

@@ -1,0 +1,38 @@
+using UnityEngine;
+
+/// <summary>
+/// Menu panels' content: the objectives list's item prefab (the same ObjectiveItem as the
+/// objectives-earned list, GameplaySceneEndOfRun.cs), the options list (a plain row and a
+/// restore-purchases row that DisableIf takes away on Android unless Fortumo billing is on),
+/// the HUD's pause button and the quit panel with the menu music source.
+/// </summary>
+public static partial class GameplayScene
+{
+	static void BuildMenuPanels(GameObject manager)
+	{
+		ObjectivesPanel objectives = manager.GetComponentInChildren<ObjectivesPanel>();
+		objectives.ItemPrefab = ObjectiveItemPrefab("ObjectiveItem");
+
+		OptionsPanel options = manager.GetComponentInChildren<OptionsPanel>();
+		options.optionsList = Child(options.gameObject, "OptionsList", Vector3.zero).AddComponent<UIScrollList>();
+		GameObject restore = Child(options.optionsList.gameObject, "RestorePurchasesRow", Vector3.zero);
+		DisableIf disableIf = restore.AddComponent<DisableIf>();
+		disableIf.Android = true;
+		disableIf.ignoreIfCarrierBillingEnabled = true;
+		options.optionsList.sceneItems = new GameObject[]
+		{
+			Child(options.optionsList.gameObject, "SoundRow", Vector3.zero),
+			restore,
+		};
+
+		// The HUD's pause button: pauses and brings in PausePanel, as the back key does.
+		GameplayPanel gameplay = manager.GetComponentInChildren<GameplayPanel>();
+		gameplay.PauseButton = Child(gameplay.gameObject, "PauseButton", Vector3.zero);
+		UIActionBtn pauseButton = gameplay.PauseButton.AddComponent<UIActionBtn>();
+		pauseButton.scriptWithMethodToInvoke = gameplay;
+		pauseButton.methodToInvoke = "OnBackPressed";
+
+		QuitPanel quit = Panel<QuitPanel>(manager);
+		quit.MenuSource = menuSource;
+	}
+}
