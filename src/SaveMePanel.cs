@@ -54,7 +54,7 @@ public class SaveMePanel : MonoBehaviour
 		long requiredDistance = GameState.Instance.CurrentLevel * GameState.Instance.CurrentLevel * GameState.Instance.CurrentLevel + 500 * GameState.Instance.CurrentLevel;
 		int nextMultiplier = GameState.Instance.CurrentLevel;
 		long currentDistance = GameState.Instance.DistanceInCurrentLevel + GameState.Instance.CurrentDistance;
-		while(currentDistance >= requiredDistance && GameState.Instance.CurrentLevel < 75)
+		while(currentDistance >= requiredDistance && nextMultiplier < 75)
 		{
 			currentDistance -= requiredDistance;
 			nextMultiplier++;

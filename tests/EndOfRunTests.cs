@@ -229,6 +229,8 @@ public class EndOfRunTests
 		console.Execute("tap OnBackPressed");
 		console.Execute("tap OnPlayPressed");
 		WaitForPanel("SaveMePanel");
+		// The save-me preview counts the carried distance up to level 75 and no further.
+		Assert.NotEqual(new Vector3(1000f, 1000f, 1000f), Panel<SaveMePanel>().MaxLevel.transform.localPosition);
 		// At level 74 this run scores over 10,000, which the objectives panel shows first.
 		console.Execute("tap BackButton");
 		console.Execute("tap OnNextPressed");
