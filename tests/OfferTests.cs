@@ -251,6 +251,11 @@ public class OfferTests
 		Assert.Contains("ProfileSignOff()", Umeng.Analytics.Events);
 		// The Umeng sample starts too.
 		Assert.Contains("StartWithAppKeyAndChannelId(app key, App Store)", Umeng.Analytics.Events);
+		// Its two buttons (GUI space, y down) report a level start and finish when clicked.
+		Click(400, 150);
+		Assert.Equal("StartLevel(your level name)", Umeng.Analytics.Events[Umeng.Analytics.Events.Count - 1]);
+		Click(400, 350);
+		Assert.Equal("FinishLevel(your level name)", Umeng.Analytics.Events[Umeng.Analytics.Events.Count - 1]);
 
 		console.Execute("tap OnStorePressed");
 		console.Execute("tap OnMoreCoinsPressed");
@@ -267,6 +272,34 @@ public class OfferTests
 		Assert.Equal(24, GameState.Instance.GrubCount);
 		Assert.Equal(count, Umeng.Analytics.Events.Count);
 		TestGame.NoExceptions();
+	}
+
+	[Fact]
+	public void GameOverReportsTheLevelAndTheRunsCoins()
+	{
+		PlayerConsole console = TestGame.Start();
+		Host.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		console.Execute("wait 3");
+		GameState.Instance.IsTutorialActive = false;
+		console.Execute("tap OnPlayNowPressed");
+		for (float t = 0; t < 20 && TestGame.CurrentPanel != "SaveMePanel"; t += 1 / 60f)
+			Host.Step();
+		console.Execute("tap BackButton");
+		console.Execute("wait 0.1");
+
+		Assert.Equal("GameOverPanel", TestGame.CurrentPanel);
+		Assert.Contains("SetUserLevel(" + GameState.Instance.CurrentLevel + ")", Umeng.Analytics.Events);
+		Assert.Contains("Bonus(" + GameState.Instance.CurrentCoins + ", 1)", Umeng.Analytics.Events);
+		TestGame.NoExceptions();
+	}
+
+	static void Click(float x, float guiY)
+	{
+		Vector3 point = new Vector3(x, Screen.height - guiY, 0f);
+		Host.SetMouse(point, true);
+		Host.Step();
+		Host.SetMouse(point, false);
+		Host.Step();
 	}
 
 	[Fact]

@@ -794,6 +794,7 @@ namespace UnityEngine
 			RunInvokes();
 			Host.RaiseFrameUpdate();
 			CallAll("LateUpdate");
+			CallAll("OnGUI");
 			RunEndOfFrame();
 			ProcessDestroys();
 			ProcessLoads();
