@@ -201,6 +201,67 @@ public class CoinTests
 		TestGame.NoExceptions();
 	}
 
+	[Fact]
+	public void WithTheCoinClonerTheGrubClonerIsOfferedOnceADayAndDoublesGoldenGrubs()
+	{
+		// The offer made today already: past 1000 m the run goes on.
+		PlayerConsole console = ToPlainRun(() =>
+		{
+			GameState.Instance.CoinCounterfeit = true;
+			GameState.Instance.PopupBuyTime = DateTime.Today.ToShortDateString();
+		});
+		RunPlaying(console, 90f, () => GameState.Instance.CurrentDistance > 1010L || Time.timeScale == 0f);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Equal(new Vector3(1000f, 1000f, -12f), Hud.IsBuyGrubs.transform.localPosition);
+
+		// Not yet today: the grub cloner is offered, not the coin one.
+		console = ToPlainRun(() =>
+		{
+			GameState.Instance.CoinCounterfeit = true;
+			GameState.Instance.MegaCoinLevel = 3;
+		});
+		RunPlaying(console, 90f, () => Time.timeScale == 0f);
+		Assert.Equal(1000L, GameState.Instance.CurrentDistance);
+		Assert.Equal(new Vector3(0f, 0f, -12f), Hud.IsBuyGrubs.transform.localPosition);
+		Assert.Equal(new Vector3(1000f, 1000f, -12f), Hud.IsBuyCoins.transform.localPosition);
+
+		Host.InternetReachability = NetworkReachability.ReachableViaCarrierDataNetwork;
+		CarrierBilling.PayNext(true);
+		console.Execute("tap BuyGrubYes");
+		Assert.Contains("Pay CounterfeiterGrubs RecvAndroidMessagePlay", CarrierBilling.Calls);
+		Assert.True(GameState.Instance.PremiumCounterfeit);
+		Assert.Equal(new Vector3(1000f, 1000f, -12f), Hud.IsBuyGrubs.transform.localPosition);
+		console.Execute("wait 3");
+		Assert.Equal(1f, Time.timeScale);
+
+		// A golden grub gives two grubs; a mega coin adds its level's 75 coins, not doubled.
+		var seen = new List<PowerUp.Type>();
+		int collected = 0;
+		PowerUp.Collected += type => seen.Add(type);
+		Collectible.collected += coin => collected++;
+		int grubs = GameState.Instance.GrubCount;
+		LayPickUpAhead((GameObject)UnityEngine.Object.Instantiate(GameWorld.Instance.GoldenGrubPrefab), 8f);
+		RunPlaying(console, 3f, () => seen.Contains(PowerUp.Type.GoldenGrub));
+		Assert.Equal(grubs + 2, GameState.Instance.GrubCount);
+
+		long coins = GameState.Instance.CurrentCoins;
+		collected = 0;
+		GameObject mega = GameWorld.Instance.MegaCoinCache.Spawn();
+		mega.GetComponent<PowerUp>().ParentCache = GameWorld.Instance.MegaCoinCache;
+		LayPickUpAhead(mega, 8f);
+		RunPlaying(console, 3f, () => seen.Contains(PowerUp.Type.MegaCoin));
+		Assert.Equal(coins + 75 + 2 * collected, GameState.Instance.CurrentCoins);
+		TestGame.NoExceptions();
+	}
+
+	/// <summary>Lays a pick-up on the track ahead of the hero, in its lane, as the generator lays them.</summary>
+	static void LayPickUpAhead(GameObject pickUp, float distance)
+	{
+		pickUp.transform.parent = GameWorld.Instance.transform;
+		pickUp.transform.rotation = GameWorld.Instance.Origin.rotation;
+		pickUp.transform.position = Adventurer.AdventurerTransform.position + new Vector3(0f, 0f, distance);
+	}
+
 	// ---- the bot ----
 
 	static readonly List<Transform> targets = new List<Transform>();

@@ -26,32 +26,57 @@ public class EndOfRunTests
 		return UIPanelManager.instance.transform.Find(typeof(T).Name).GetComponent<T>();
 	}
 
-	[Fact]
-	public void ChopperCalledByTriggerRescuesTheDeathAndTheRunGoesOn()
+	// The chopper called by the gamepad trigger, zen mode and the flare gear each rescue a death.
+	[Theory]
+	[InlineData("trigger")]
+	[InlineData("zen mode")]
+	[InlineData("flare")]
+	public void ChopperRescuesTheDeathAndTheRunGoesOn(string rescue)
 	{
 		PlayerConsole console = ToRunPastTutorial();
-		GameState.Instance.ResurrectCount = 1;
+		GameState.Instance.ResurrectCount = rescue == "trigger" ? 1 : 0;
+		GameState.Instance.ZenModeActive = rescue == "zen mode";
+		if (rescue == "flare")
+			GameState.Instance.SetGearAtIndex(0, StoreItem.Gear.Flare);
 		Moga_ControllerManager.ConnectController(false);
 		console.Execute("tap OnPlayNowPressed");
-		console.Execute("wait 5");
 		Chopper chopper = Adventurer.Instance.chopper;
-		Assert.Equal(Chopper.ChopperState.ReadyForCall, chopper.CurrentChopperState);
+		if (rescue == "trigger")
+		{
+			console.Execute("wait 5");
+			Assert.Equal(Chopper.ChopperState.ReadyForCall, chopper.CurrentChopperState);
+			console.Execute("key JoystickButton4");
+			Assert.Equal(Chopper.ChopperState.FlyingOver, chopper.CurrentChopperState);
+			Assert.Equal(0, GameState.Instance.ResurrectCount);
+		}
 
-		console.Execute("key JoystickButton4");
-		Assert.Equal(Chopper.ChopperState.FlyingOver, chopper.CurrentChopperState);
-		Assert.Equal(0, GameState.Instance.ResurrectCount);
-
-		for (float t = 0; t < 9 && chopper.CurrentChopperState != Chopper.ChopperState.Rescuing; t += 1 / 60f)
+		// The flare fires on a quarter of the deaths; the others are paid on from the save-me panel.
+		for (float t = 0; t < 90 && chopper.CurrentChopperState != Chopper.ChopperState.Rescuing; t += 1 / 60f)
+		{
 			Host.Step();
+			if (TestGame.CurrentPanel == "SaveMePanel")
+			{
+				Assert.Equal("flare", rescue);
+				CarrierBilling.PayNext(true);
+				console.Execute("tap SaveMeButton");
+			}
+		}
 		Assert.Equal(Chopper.ChopperState.Rescuing, chopper.CurrentChopperState);
 		Assert.Equal(chopper.transform, Adventurer.AdventurerTransform.parent);
 		Assert.Equal(Adventurer.MovementState.Dead, Adventurer.Instance.movementState);
+		if (rescue == "flare")
+			Assert.Equal("FLARE ACTIVATED!", Panel<GameplayPanel>().ItemUsedText.Text);
 		long distance = GameState.Instance.CurrentDistance;
 
-		console.Execute("wait 4");
+		// Set down at the next safe piece (the origin), the hero runs on.
+		for (float t = 0; t < 4 && chopper.CurrentChopperState == Chopper.ChopperState.Rescuing; t += 1 / 60f)
+			Host.Step();
 		Assert.Equal(Chopper.ChopperState.RefuelingAfterRescue, chopper.CurrentChopperState);
 		Assert.Null(Adventurer.AdventurerTransform.parent);
-		Assert.Equal(Adventurer.MovementState.Running, Adventurer.Instance.movementState);
+		Assert.Equal(Vector3.zero, Adventurer.AdventurerTransform.position);
+		console.Execute("wait 2");
+		// On an incline the hero slides on, as before the death.
+		Assert.Contains(Adventurer.Instance.movementState, new[] { Adventurer.MovementState.Running, Adventurer.MovementState.InclineSliding });
 		Assert.True(GameState.Instance.CurrentDistance > distance);
 		Assert.True(GameState.Instance.GetIsObjectiveEarned(GameState.SaveKey.Resurrect));
 		Assert.Equal("GameplayPanel", TestGame.CurrentPanel);

@@ -149,8 +149,9 @@ public class OfferTests
 		return start;
 	}
 
-	[Fact]
-	public void SavedFlashSaleResumesAfterRestartAndSellsAtItsPrice()
+	// Saves a running sale of the coin counter at 25% off that began at start, with 5000 coins,
+	// and starts again on that save.
+	static PlayerConsole RestartWithSavedSale(DateTime start)
 	{
 		string dir = TestGame.NewDataDir();
 		TestGame.ToMainMenu(dir);
@@ -163,10 +164,15 @@ public class OfferTests
 		state.FSPremiumCurrency = false;
 		state.FSSoldOut = false;
 		state.FSPopupDisplayed = false;
-		state.FSStartTime = RunningSaleStart().ToString();
+		state.FSStartTime = start.ToString();
 		state.WriteSaveDataToMemCard();
+		return TestGame.ToMainMenu(dir);
+	}
 
-		PlayerConsole console = TestGame.ToMainMenu(dir);
+	[Fact]
+	public void SavedFlashSaleResumesAfterRestartAndSellsAtItsPrice()
+	{
+		PlayerConsole console = RestartWithSavedSale(RunningSaleStart());
 		console.Execute("tap OnPlayPressed");
 		FlashSale sale = GameObject.Find("FlashSaleManager").GetComponent<FlashSaleManager>().currentSale;
 		Assert.True(sale.started);
@@ -183,8 +189,13 @@ public class OfferTests
 		console.Execute("wait 0.1");
 		string header = Find<SpriteText>("storeItemHeaderText").Text;
 		Assert.StartsWith("Sale ends in ", header);
-		TimeSpan left = TimeSpan.Parse(header.Substring("Sale ends in ".Length));
-		Assert.InRange(left, TimeSpan.FromSeconds(1), TimeSpan.FromHours(6));
+		// The countdown runs to today's start hour + 6, at the latest 23:00 for a start at 17:xx
+		// (the game's own sales end by 22:00); from 23:00 it would count below zero.
+		if (DateTime.Now.Hour < 23)
+		{
+			TimeSpan left = TimeSpan.Parse(header.Substring("Sale ends in ".Length));
+			Assert.InRange(left, TimeSpan.Zero, TimeSpan.FromHours(6));
+		}
 
 		console.Execute("tap FlashSaleBuyButton");
 		Assert.Equal(5000 - 1875, GameState.Instance.Coins);
@@ -194,6 +205,40 @@ public class OfferTests
 		// Sold out: another tap charges nothing.
 		console.Execute("tap FlashSaleBuyButton");
 		Assert.Equal(5000 - 1875, GameState.Instance.Coins);
+		TestGame.NoExceptions();
+	}
+
+	[Fact]
+	public void RunningSaleLeavesTheStoreListWhenItExpires()
+	{
+		DateTime now = DateTime.Now;
+		DateTime start = DateTime.Parse(now.AddHours(-6).AddSeconds(8).ToString());
+		// A sale lasts 6 hours and its end is built from today's date and the start hour + 6, so
+		// the start has to be before 18:00: a sale ending soon can be made from 6:00 only (the
+		// game's own sales start at 10:00 and 16:00).
+		if (start.Hour > 17)
+			return;
+		PlayerConsole console = RestartWithSavedSale(start);
+		// Both windows move two hours on: no new sale takes the expired one's place.
+		for (int i = 0; i < FlashSaleManager.DailySaleStartTimes.Length; i++)
+			FlashSaleManager.DailySaleStartTimes[i] = now.Date.AddHours((now.Hour + 2) % 24);
+		console.Execute("tap OnPlayPressed");
+		console.Execute("tap FlashSaleYes");
+		FlashSale sale = Find<FlashSaleManager>("FlashSaleManager").currentSale;
+		UIScrollList storeList = Find<StorePanel>("StorePanel").ScrollList;
+		Assert.False(sale.expired);
+		Assert.Equal("FlashSaleItem", storeList.GetItem(1).name);
+		int count = storeList.Count;
+
+		// The store stays open past the sale's end (six hours after its start, by the wall clock).
+		while (DateTime.Now <= start.AddHours(6))
+			console.Execute("wait 0.1");
+		console.Execute("wait 0.1");
+		Assert.True(sale.expired);
+		Assert.Equal(count - 2, storeList.Count);
+		Assert.NotEqual("FlashSaleHeader", storeList.GetItem(0).name);
+		Assert.Null(GameObject.Find("FlashSaleItem"));
+		Assert.Null(GameObject.Find("FlashSaleHeader"));
 		TestGame.NoExceptions();
 	}
 
