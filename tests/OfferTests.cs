@@ -335,6 +335,9 @@ public class OfferTests
 		Assert.Equal("GameOverPanel", TestGame.CurrentPanel);
 		Assert.Contains("SetUserLevel(" + GameState.Instance.CurrentLevel + ")", Umeng.Analytics.Events);
 		Assert.Contains("Bonus(" + GameState.Instance.CurrentCoins + ", 1)", Umeng.Analytics.Events);
+		// SessionStats counted the session's run.
+		Assert.Equal(1, SessionStats.Instance.NumberOfRuns);
+		Assert.Equal(GameState.Instance.TotalNumberOfRuns, SessionStats.Instance.LifeTimeNumberOfRuns);
 		TestGame.NoExceptions();
 	}
 

@@ -1,11 +1,10 @@
 // Stand-in for the sprite UI kit's SpriteRoot: the base of the kit's sprites (a button's layers).
-// It draws nothing; it keeps its hidden flag and the index of its shown state.
+// It draws nothing; it keeps its hidden flag.
 using UnityEngine;
 
 public class SpriteRoot : MonoBehaviour
 {
 	protected bool m_hidden;
-	protected int m_stateIndex;
 
 	public void Hide(bool tf)
 	{
@@ -19,6 +18,5 @@ public class SpriteRoot : MonoBehaviour
 
 	public void SetState(int index)
 	{
-		m_stateIndex = index;
 	}
 }

@@ -1,16 +1,11 @@
 // Stand-in for the phone's finger on the sprite UI kit's controls (the host's entry, used by the Player and tests).
 // Tap: if the object carries a UIButton (UIActionBtn...) or UITextField, is active (itself and its parents) and the
 // control is enabled, the button gets press, release and tap (input delegates, then its methodToInvoke), the
-// pointer at the control's position or at a given point of it; returns whether a control was hit. Type: puts text into the UITextField on the object.
+// pointer at a given point of it; returns whether a control was hit. Type: puts text into the UITextField on the object.
 using UnityEngine;
 
 public static class UITap
 {
-	public static bool Tap(GameObject control)
-	{
-		return control != null && Tap(control, control.transform.position);
-	}
-
 	// A tap at a world point of the control (the pointer ray's origin), e.g. one side of a wide buy bar.
 	public static bool Tap(GameObject control, Vector3 point)
 	{

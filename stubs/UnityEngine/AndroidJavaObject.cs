@@ -10,10 +10,6 @@ namespace UnityEngine
 		{
 		}
 
-		public void Call(string methodName, params object[] args)
-		{
-		}
-
 		public void CallStatic(string methodName, params object[] args)
 		{
 		}

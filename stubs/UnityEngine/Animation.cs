@@ -21,23 +21,6 @@ namespace UnityEngine
 				states.Add(new AnimationState(name, length));
 		}
 
-		public bool isPlaying
-		{
-			get
-			{
-				foreach (AnimationState s in states)
-					if (s.enabled)
-						return true;
-				return false;
-			}
-		}
-
-		public bool IsPlaying(string name)
-		{
-			AnimationState s = Find(name);
-			return s != null && s.enabled;
-		}
-
 		// Plays the default clip, the first one this animation knows.
 		public bool Play()
 		{

@@ -26,16 +26,6 @@ namespace UnityEngine
 			Host.quitRequested = true;
 		}
 
-		public static void LoadLevel(int index)
-		{
-			Engine.QueueLoad(index, false, null);
-		}
-
-		public static void LoadLevel(string name)
-		{
-			Engine.QueueLoad(Engine.SceneIndex(name), false, null);
-		}
-
 		public static AsyncOperation LoadLevelAsync(string levelName)
 		{
 			AsyncOperation op = new AsyncOperation();

@@ -70,11 +70,6 @@ namespace UnityEngine
 			owner.SendMessage(methodName, null, options);
 		}
 
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
-		{
-			owner.SendMessage(methodName, value, options);
-		}
-
 		public void BroadcastMessage(string methodName, SendMessageOptions options)
 		{
 			owner.BroadcastMessage(methodName, null, options);
