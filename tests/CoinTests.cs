@@ -276,29 +276,12 @@ public class CoinTests
 	/// </summary>
 	static void RunPlaying(PlayerConsole console, float seconds, Func<bool> until = null, bool steer = true)
 	{
-		PlatformPiece corner = null;
-		Adventurer.PlatformEventHandler onTurn = piece => corner = piece;
-		Adventurer.enterTurnTrigger += onTurn;
 		try
 		{
-			for (float t = 0; t < seconds; t += 1 / 60f)
-			{
-				if (until != null && until())
-					return;
-				Play(console, steer);
-				Host.Step();
-				if (corner != null)
-				{
-					bool left = corner.PieceType == PlatformPiece.PlatformType.CornerLeft
-						|| (corner.PieceType == PlatformPiece.PlatformType.Intersection && PowerUpOnTheLeft());
-					console.Execute(left ? "swipe left" : "swipe right");
-					corner = null;
-				}
-			}
+			TestGame.RunTurning(console, seconds, () => Play(console, steer), until, PowerUpOnTheLeft);
 		}
 		finally
 		{
-			Adventurer.enterTurnTrigger -= onTurn;
 			Host.SetAcceleration(Vector3.zero);
 		}
 	}

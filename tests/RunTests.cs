@@ -337,43 +337,27 @@ public class RunTests
 	/// </summary>
 	static void RunPlaying(PlayerConsole console, float seconds)
 	{
-		PlatformPiece corner = null;
-		Adventurer.PlatformEventHandler onTurn = piece => corner = piece;
-		Adventurer.enterTurnTrigger += onTurn;
 		var passed = new HashSet<BoxCollider>();
-		try
+		TestGame.RunTurning(console, seconds, () =>
 		{
-			for (float t = 0; t < seconds; t += 1 / 60f)
+			foreach (PlatformPiece piece in GameWorld.Instance.GetComponentsInChildren<PlatformPiece>())
 			{
-				Host.Step();
-				if (corner != null)
+				if (!piece.gameObject.activeSelf)
+					continue;
+				foreach (BoxCollider box in piece.BoxColliders)
 				{
-					console.Execute(corner.PieceType == PlatformPiece.PlatformType.CornerLeft ? "swipe left" : "swipe right");
-					corner = null;
-				}
-				foreach (PlatformPiece piece in GameWorld.Instance.GetComponentsInChildren<PlatformPiece>())
-				{
-					if (!piece.gameObject.activeSelf)
+					if (!box.enabled || passed.Contains(box) || Mathf.Abs(box.center.x) > box.size.x / 2f
+						|| (box.tag != "Deadly" && box.tag != "Gap" && box.tag != "Trip"))
 						continue;
-					foreach (BoxCollider box in piece.BoxColliders)
+					float ahead = box.transform.localToWorldMatrix.MultiplyPoint3x4(box.center).z - box.size.z / 2f;
+					if (ahead > 1.5f && ahead < 4f)
 					{
-						if (!box.enabled || passed.Contains(box) || Mathf.Abs(box.center.x) > box.size.x / 2f
-							|| (box.tag != "Deadly" && box.tag != "Gap" && box.tag != "Trip"))
-							continue;
-						float ahead = box.transform.localToWorldMatrix.MultiplyPoint3x4(box.center).z - box.size.z / 2f;
-						if (ahead > 1.5f && ahead < 4f)
-						{
-							passed.Add(box);
-							console.Execute(box.center.y < 0.5f ? "swipe up" : "swipe down");
-						}
+						passed.Add(box);
+						console.Execute(box.center.y < 0.5f ? "swipe up" : "swipe down");
 					}
 				}
 			}
-		}
-		finally
-		{
-			Adventurer.enterTurnTrigger -= onTurn;
-		}
+		});
 	}
 
 	[Fact]

@@ -53,22 +53,28 @@ public static class TestGame
 	}
 
 	/// <summary>
-	/// Runs for the given seconds, swiping the right way at each corner or intersection the hero
-	/// reaches (left at a left corner, right otherwise), as a player who knows the way would.
+	/// Runs for the given seconds (or until the condition holds), swiping the right way at each
+	/// corner or intersection the hero reaches (left at a left corner, or at an intersection where
+	/// leftAtIntersection says so; right otherwise), as a player who knows the way would.
+	/// eachFrame runs before each frame.
 	/// </summary>
-	public static void RunTurning(PlayerConsole console, float seconds)
+	public static void RunTurning(PlayerConsole console, float seconds, Action eachFrame = null, Func<bool> until = null, Func<bool> leftAtIntersection = null)
 	{
 		PlatformPiece corner = null;
 		Adventurer.PlatformEventHandler onTurn = piece => corner = piece;
 		Adventurer.enterTurnTrigger += onTurn;
 		try
 		{
-			for (float t = 0; t < seconds; t += 1 / 60f)
+			for (float t = 0; t < seconds && (until == null || !until()); t += 1 / 60f)
 			{
+				if (eachFrame != null)
+					eachFrame();
 				Host.Step();
 				if (corner != null)
 				{
-					console.Execute(corner.PieceType == PlatformPiece.PlatformType.CornerLeft ? "swipe left" : "swipe right");
+					bool left = corner.PieceType == PlatformPiece.PlatformType.CornerLeft
+						|| (corner.PieceType == PlatformPiece.PlatformType.Intersection && leftAtIntersection != null && leftAtIntersection());
+					console.Execute(left ? "swipe left" : "swipe right");
 					corner = null;
 				}
 			}
