@@ -91,10 +91,15 @@ public class Chopper : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Ready for a call if the player owns a chopper; the super chopper is used first.
+	/// Ready for a call if the player owns a chopper; the super chopper is used first. A fly-over
+	/// or rescue under way finishes first (it refuels after).
 	/// </summary>
 	public void OnRefuelComplete()
 	{
+		if(currentChopperState == ChopperState.FlyingOver || currentChopperState == ChopperState.Rescuing)
+		{
+			return;
+		}
 		CancelInvoke("OnRefuelComplete");
 		
 		GameState gameState = GameState.Instance;

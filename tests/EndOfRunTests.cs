@@ -83,6 +83,27 @@ public class EndOfRunTests
 		TestGame.NoExceptions();
 	}
 
+	// The tutorial ends (and the chopper's refuel with it) while a zen-mode rescue is under way:
+	// the rescue finishes and the run goes on.
+	[Fact]
+	public void ZenRescueUnderWayWhenTheTutorialEndsFinishes()
+	{
+		PlayerConsole console = TestGame.ToMainMenu();
+		GameState.Instance.ZenModeActive = true;
+		console.Execute("tap OnPlayNowPressed");
+		GameObject lastSlide = Panel<GameplayPanel>().TutorialGameObjects[3];
+		for (float t = 0; t < 60 && (GameState.Instance.IsTutorialActive || lastSlide.activeSelf); t += 1 / 60f)
+			Host.Step();
+		Assert.False(lastSlide.activeSelf);
+		Assert.Equal(Adventurer.MovementState.Dead, Adventurer.Instance.movementState);
+		console.Execute("wait 4");
+		Assert.Equal(Adventurer.MovementState.Running, Adventurer.Instance.movementState);
+		long distance = GameState.Instance.CurrentDistance;
+		console.Execute("wait 1");
+		Assert.True(GameState.Instance.CurrentDistance > distance);
+		TestGame.NoExceptions();
+	}
+
 	[Fact]
 	public void SaveMeUnpaidRestartsTheCountdownAndPaidResumesTheRun()
 	{
