@@ -163,7 +163,7 @@ public class PlayerConsole
 		if (UIPanelManager.instance != null && UIPanelManager.instance.CurrentPanel != null)
 			panel = UIPanelManager.instance.CurrentPanel.name;
 		if (panel == "-")
-			return "panel=- (loading)";
+			return QuitRequested ? "panel=- (quit)" : "panel=- (loading)";
 		GameState state = GameState.Instance;
 		string movement = Adventurer.Instance != null ? Adventurer.Instance.movementState.ToString() : "-";
 		return string.Format(CultureInfo.InvariantCulture,

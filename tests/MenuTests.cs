@@ -272,6 +272,21 @@ public class MenuTests
 		TestGame.NoExceptions();
 	}
 
+	// Quitting on the options panel keeps what it saves when it is disabled.
+	[Fact]
+	public void QuitOnTheOptionsPanelKeepsTheOption()
+	{
+		string dir = TestGame.NewDataDir();
+		PlayerConsole console = TestGame.ToMainMenu(dir);
+		console.Execute("tap OnOptionsPressed");
+		console.Execute("wait 0.5");
+		console.Execute("tap OnZenModePressed");
+		console.Execute("quit");
+		TestGame.ToMainMenu(dir);
+		Assert.True(GameState.Instance.ZenModeActive);
+		TestGame.NoExceptions();
+	}
+
 	[Fact]
 	public void RedeemCodeGrantsOnceAndRefusesBadCodes()
 	{

@@ -830,11 +830,16 @@ namespace UnityEngine
 					CallLifecycle(mb, "OnApplicationPause", paused);
 		}
 
+		// OnApplicationQuit to every live behaviour, then, as the engine unloads on quit, every
+		// object in the scene disabled and destroyed (OnDisable, OnDestroy).
 		internal static void SendQuit()
 		{
 			foreach (MonoBehaviour mb in behaviours.ToArray())
 				if (mb.live && !mb.destroyed)
 					CallLifecycle(mb, "OnApplicationQuit");
+			foreach (GameObject go in SceneObjects())
+				if (go.transform.parentTransform == null)
+					DestroyNow(go);
 		}
 
 		// ---- trigger physics ----
