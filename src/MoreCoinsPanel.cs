@@ -329,6 +329,15 @@ public class MoreCoinsPanel : MonoBehaviour
 	
 	public void requestToBuyItem(string productID)
 	{
+		for( int i = 0; i < ItemGameObjects.Length; ++i )
+		{
+			MoreCoinsItem moreCoinsScript = ItemGameObjects[i].gameObject.transform.parent.gameObject.GetComponent<MoreCoinsItem>();
+			if (moreCoinsScript.ProductID == productID)
+			{
+				requestToBuyItem(moreCoinsScript);
+				return;
+			}
+		}
 	}
 	
 	private void OnCoinsUpdated()

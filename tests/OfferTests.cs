@@ -149,18 +149,18 @@ public class OfferTests
 		return start;
 	}
 
-	// Saves a running sale of the coin counter at 25% off that began at start, with 5000 coins,
-	// and starts again on that save.
-	static PlayerConsole RestartWithSavedSale(DateTime start)
+	// Saves a running sale of the coin counter at 25% off (or, given a pack's product id, of that
+	// pack at 50% more) that began at start, with 5000 coins, and starts again on that save.
+	static PlayerConsole RestartWithSavedSale(DateTime start, string packProductID = null)
 	{
 		string dir = TestGame.NewDataDir();
 		TestGame.ToMainMenu(dir);
 		GameState state = GameState.Instance;
 		state.TotalCoins = 100;
 		state.Coins = 5000;
-		state.FSIAP = false;
-		state.FSReferenceString = "GearCoinCounter";
-		state.FSPercentage = 0.25f;
+		state.FSIAP = packProductID != null;
+		state.FSReferenceString = packProductID ?? "GearCoinCounter";
+		state.FSPercentage = packProductID != null ? -0.5f : 0.25f;
 		state.FSPremiumCurrency = false;
 		state.FSSoldOut = false;
 		state.FSPopupDisplayed = false;
@@ -205,6 +205,31 @@ public class OfferTests
 		// Sold out: another tap charges nothing.
 		console.Execute("tap FlashSaleBuyButton");
 		Assert.Equal(5000 - 1875, GameState.Instance.Coins);
+		TestGame.NoExceptions();
+	}
+
+	// A sale on the 10,000-coin pack, bought from the sale row, charges that pack through carrier
+	// billing: unpaid grants nothing; paid grants what a paid charge of that pack grants.
+	[Fact]
+	public void PackSaleRowChargesThePack()
+	{
+		PlayerConsole console = RestartWithSavedSale(RunningSaleStart(), MoreCoinsItem.ProductIDs[(int)MoreCoinsItem.PurchaseType.CoinPack3]);
+		console.Execute("tap OnPlayPressed");
+		console.Execute("tap FlashSaleYes");
+		console.Execute("tap CloseRewardsButton");
+		console.Execute("wait 0.1");
+		Assert.Equal(15000, Find<FlashSaleManager>("FlashSaleManager").currentSale.saleItemCost);
+		int calls = CarrierBilling.Calls.Count;
+		console.Execute("tap FlashSaleBuyButton");
+		Assert.Equal(calls + 1, CarrierBilling.Calls.Count);
+		Assert.Equal("Pay Coins10000 RecvAndroidMessage", CarrierBilling.Calls[calls]);
+		Assert.Equal("Store Unavailable", Note(console));
+		Assert.Equal(5000, GameState.Instance.Coins);
+
+		CarrierBilling.PayNext(true);
+		console.Execute("tap FlashSaleBuyButton");
+		Assert.Equal(15000, GameState.Instance.Coins);
+		Assert.Equal("Thank You", Note(console));
 		TestGame.NoExceptions();
 	}
 
