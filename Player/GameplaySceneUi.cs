@@ -22,8 +22,9 @@ public static partial class GameplayScene
 		// A coin icon on the HUD turns in game time.
 		Child(gameplay.gameObject, "CoinIcon", Vector3.zero).AddComponent<RotateTransform>().axis = RotateTransform.RotationAxis.Y;
 
-		// Gamepad: the HUD only blocks (A is a swipe in a run); the pause panel resumes.
-		Gamepad<PanelGamepadInputBlocker>(gameplay.gameObject);
+		// Gamepad: the HUD only blocks (A is a swipe in a run), its one group the pause button (the
+		// nub's moves, which steer, step through a group); the pause panel resumes.
+		Gamepad<PanelGamepadInputBlocker>(gameplay.gameObject).buttonGroups.Add(Group(gameplay.PauseButton.GetComponent<UIActionBtn>()));
 		PanelGamepadController pausePad = Gamepad<PanelGamepadController>(pause.gameObject);
 		pausePad.buttonGroups.Add(Group(
 			UiButton(pause.gameObject, "ResumeButton", pause, "OnBackPressed"),

@@ -4,9 +4,10 @@ using System.IO;
 using UnityEngine;
 
 /// <summary>
-/// The Player's command handling, one command a line (tap, type, swipe, key, wait, quit), as the
-/// console program and the tests feed it. Each command returns one status line: current panel,
-/// coins (banked, and this run's), grubs, score, distance and the adventurer's movement state.
+/// The Player's command handling, one command a line (tap, type, swipe, touch, tilt, key, pad, app,
+/// net, wait, quit), as the console program and the tests feed it. Each command returns one status
+/// line: current panel, coins (banked, and this run's), grubs, score, distance and the adventurer's
+/// movement state.
 /// </summary>
 public class PlayerConsole
 {
@@ -28,6 +29,9 @@ public class PlayerConsole
 		Directory.CreateDirectory(dataDir);
 		Host.Reset();
 		Host.PersistentDataPath = dataDir;
+		string carrier = Environment.GetEnvironmentVariable("GAME_CARRIER");
+		if (!string.IsNullOrEmpty(carrier) && !Enum.TryParse(carrier, true, out CarrierBilling.Carrier))
+			Console.Error.WriteLine("GAME_CARRIER: not a carrier: " + carrier + " (" + string.Join(", ", Enum.GetNames(typeof(Platform))) + ")");
 		Scenes.Register();
 		Host.Start();
 		return new PlayerConsole();
@@ -56,11 +60,37 @@ public class PlayerConsole
 			return TypeText(argument);
 		case "swipe":
 			return Swipe(argument);
+		case "touch":
+			return Touch(argument);
+		case "tilt":
+			float x;
+			if (!Number(argument, out x) || x < -1f || x > 1f)
+				return "error: tilt needs x from -1 to 1";
+			Host.SetAcceleration(new Vector3(x, 0f, 0f));
+			return null;
 		case "key":
 			return Key(argument);
+		case "pad":
+			if (argument == "disconnect")
+				Moga_ControllerManager.DisconnectController();
+			else if (argument == "connect" || argument == "connect pro")
+				Moga_ControllerManager.ConnectController(argument == "connect pro");
+			else
+				return "error: pad connect [pro]|disconnect";
+			return null;
+		case "app":
+			if (argument != "pause" && argument != "resume")
+				return "error: app pause|resume";
+			Host.Pause(argument == "pause");
+			return null;
+		case "net":
+			if (argument != "on" && argument != "off")
+				return "error: net on|off";
+			Host.InternetReachability = argument == "on" ? NetworkReachability.ReachableViaCarrierDataNetwork : NetworkReachability.NotReachable;
+			return null;
 		case "wait":
 			float seconds;
-			if (!float.TryParse(argument, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds) || seconds < 0f)
+			if (!Number(argument, out seconds) || seconds < 0f)
 				return "error: wait needs seconds";
 			Host.Run(seconds);
 			return null;
@@ -91,7 +121,7 @@ public class PlayerConsole
 		GameObject control = GameObject.Find(name);
 		float x = float.NaN;
 		int space = name.LastIndexOf(' ');
-		if (control == null && space > 0 && float.TryParse(name.Substring(space + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out x))
+		if (control == null && space > 0 && Number(name.Substring(space + 1), out x))
 			control = GameObject.Find(name.Substring(0, space).TrimEnd());
 		if (control != null && (control.GetComponent<UIButton>() != null || control.GetComponent<UITextField>() != null))
 		{
@@ -138,23 +168,53 @@ public class PlayerConsole
 		Vector3 centre = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
 		Host.SetMouse(centre, true);
 		Host.Step();
-		Host.SetMouse(centre + delta, true);
+		Press(centre + delta);
+		return null;
+	}
+
+	/// <summary>`touch X Y`: the finger down then up at that screen point (pixels), staying there after.</summary>
+	private string Touch(string argument)
+	{
+		string[] parts = argument.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+		float x, y;
+		if (parts.Length != 2 || !Number(parts[0], out x) || !Number(parts[1], out y))
+			return "error: touch needs X Y";
+		Press(new Vector3(x, y, 0f));
+		return null;
+	}
+
+	// The finger at that point, held for a frame, released the frame after.
+	private static void Press(Vector3 point)
+	{
+		Host.SetMouse(point, true);
 		Host.Step();
-		Host.SetMouse(centre + delta, false);
+		Host.SetMouse(point, false);
+		Host.Step();
+	}
+
+	/// <summary>`key KEYCODE [SECONDS]`: pressed for a frame, or held while the game runs that long; then released.</summary>
+	private string Key(string argument)
+	{
+		string[] parts = argument.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+		KeyCode key;
+		float seconds = 0f;
+		if (parts.Length == 0 || !Enum.TryParse(parts[0], true, out key))
+			return "error: unknown key " + argument;
+		if (parts.Length > 1 && (!Number(parts[1], out seconds) || seconds < 0f))
+			return "error: key needs seconds";
+		Host.SetKey(key, true);
+		if (seconds > 0f)
+			Host.Run(seconds);
+		else
+			Host.Step();
+		Host.SetKey(key, false);
 		Host.Step();
 		return null;
 	}
 
-	private string Key(string name)
+	private static bool Number(string text, out float value)
 	{
-		KeyCode key;
-		if (!Enum.TryParse(name, true, out key))
-			return "error: unknown key " + name;
-		Host.SetKey(key, true);
-		Host.Step();
-		Host.SetKey(key, false);
-		Host.Step();
-		return null;
+		return float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
 	}
 
 	public string Status()

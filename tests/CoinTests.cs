@@ -184,7 +184,7 @@ public class CoinTests
 		RunPlaying(console, 90f, () => Time.timeScale == 0f);
 		Assert.Equal(new Vector3(0f, 0f, -12f), Hud.IsBuyCoins.transform.localPosition);
 
-		Host.InternetReachability = NetworkReachability.ReachableViaCarrierDataNetwork;
+		console.Execute("net on");
 		CarrierBilling.PayNext(true);
 		console.Execute("tap BuyCoinYes");
 		Assert.True(GameState.Instance.CoinCounterfeit);
@@ -225,7 +225,7 @@ public class CoinTests
 		Assert.Equal(new Vector3(0f, 0f, -12f), Hud.IsBuyGrubs.transform.localPosition);
 		Assert.Equal(new Vector3(1000f, 1000f, -12f), Hud.IsBuyCoins.transform.localPosition);
 
-		Host.InternetReachability = NetworkReachability.ReachableViaCarrierDataNetwork;
+		console.Execute("net on");
 		CarrierBilling.PayNext(true);
 		console.Execute("tap BuyGrubYes");
 		Assert.Contains("Pay CounterfeiterGrubs RecvAndroidMessagePlay", CarrierBilling.Calls);

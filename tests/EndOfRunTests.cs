@@ -38,7 +38,7 @@ public class EndOfRunTests
 		GameState.Instance.ZenModeActive = rescue == "zen mode";
 		if (rescue == "flare")
 			GameState.Instance.SetGearAtIndex(0, StoreItem.Gear.Flare);
-		Moga_ControllerManager.ConnectController(false);
+		console.Execute("pad connect");
 		console.Execute("tap OnPlayNowPressed");
 		Chopper chopper = Adventurer.Instance.chopper;
 		if (rescue == "trigger")

@@ -129,8 +129,10 @@ public class MenuTests
 	[Fact]
 	public void LevelSelectPlayStartsRunAndLinkEscapeShowsQuitPopup()
 	{
+		// The carrier, as GAME_CARRIER names it.
+		Environment.SetEnvironmentVariable("GAME_CARRIER", "Link");
 		PlayerConsole console = TestGame.ToMainMenu();
-		CarrierBilling.Carrier = Platform.Link;
+		Environment.SetEnvironmentVariable("GAME_CARRIER", null);
 		console.Execute("tap OnPlayPressed");
 		LevelSelectPanel levelSelect = UIPanelManager.instance.CurrentPanel.GetComponent<LevelSelectPanel>();
 
@@ -226,10 +228,10 @@ public class MenuTests
 		Assert.Equal(1, options.optionsList.Count);
 
 		// A slider goes where the finger is (the GUI camera maps one unit a pixel from the centre).
-		Host.SetMouse(new Vector3(Screen.width / 2f + 1.2f, Screen.height / 2f, 0f), false);
+		console.Execute("touch 321.2 480");
 		console.Execute("tap OnMusicMoved");
 		console.Execute("tap OnSoundMoved");
-		Host.SetMouse(new Vector3(Screen.width / 2f + 2.0f, Screen.height / 2f, 0f), false);
+		console.Execute("touch 322 480");
 		console.Execute("tap OnSensitivityMoved");
 		Assert.Equal(0.5f, state.MusicVolume, 3);
 		Assert.Equal(0.5f, state.SoundVolume, 3);

@@ -57,7 +57,7 @@ public class OfferTests
 		Assert.Null(GameObject.Find("StoreCoins2"));
 
 		// Leaving the phone's app writes the save; the next start reads the purchases back.
-		Host.Pause(true);
+		console.Execute("app pause");
 		TestGame.NoExceptions();
 		TestGame.ToMainMenu(dir);
 		Assert.Equal(13000, GameState.Instance.Coins);
@@ -289,17 +289,17 @@ public class OfferTests
 	public void AnalyticsReportOnlyWithANetwork()
 	{
 		PlayerConsole console = TestGame.Start();
-		Host.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		console.Execute("net on");
 		console.Execute("wait 3");
 		Assert.Contains("StartWithAppKeyAndChannelId(YOUR_UMENG_APP_KEY, 中国移动)", Umeng.Analytics.Events);
 		Assert.Contains("ProfileSignIn(" + SystemInfo.deviceUniqueIdentifier + "-Move)", Umeng.Analytics.Events);
 		Assert.Contains("ProfileSignOff()", Umeng.Analytics.Events);
 		// The Umeng sample starts too.
 		Assert.Contains("StartWithAppKeyAndChannelId(app key, App Store)", Umeng.Analytics.Events);
-		// Its two buttons (GUI space, y down) report a level start and finish when clicked.
-		Click(400, 150);
+		// Its two buttons (150 and 350 px from the top) report a level start and finish when touched.
+		console.Execute("touch 400 810");
 		Assert.Equal("StartLevel(your level name)", Umeng.Analytics.Events[Umeng.Analytics.Events.Count - 1]);
-		Click(400, 350);
+		console.Execute("touch 400 610");
 		Assert.Equal("FinishLevel(your level name)", Umeng.Analytics.Events[Umeng.Analytics.Events.Count - 1]);
 
 		console.Execute("tap OnStorePressed");
@@ -309,7 +309,7 @@ public class OfferTests
 		console.Execute("wait 0.1");
 		Assert.Equal("Pay(6, Move, 12 Grubs, 1, 6)", Umeng.Analytics.Events[Umeng.Analytics.Events.Count - 1]);
 
-		Host.InternetReachability = NetworkReachability.NotReachable;
+		console.Execute("net off");
 		int count = Umeng.Analytics.Events.Count;
 		CarrierBilling.PayNext(true);
 		console.Execute("tap StoreGrubs3Button");
@@ -323,7 +323,7 @@ public class OfferTests
 	public void GameOverReportsTheLevelAndTheRunsCoins()
 	{
 		PlayerConsole console = TestGame.Start();
-		Host.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		console.Execute("net on");
 		console.Execute("wait 3");
 		GameState.Instance.IsTutorialActive = false;
 		console.Execute("tap OnPlayNowPressed");
@@ -339,15 +339,6 @@ public class OfferTests
 		Assert.Equal(1, SessionStats.Instance.NumberOfRuns);
 		Assert.Equal(GameState.Instance.TotalNumberOfRuns, SessionStats.Instance.LifeTimeNumberOfRuns);
 		TestGame.NoExceptions();
-	}
-
-	static void Click(float x, float guiY)
-	{
-		Vector3 point = new Vector3(x, Screen.height - guiY, 0f);
-		Host.SetMouse(point, true);
-		Host.Step();
-		Host.SetMouse(point, false);
-		Host.Step();
 	}
 
 	[Fact]

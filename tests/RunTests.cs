@@ -63,30 +63,26 @@ public class RunTests
 		Play(console);
 
 		// The phone's tilt, clamped: a hard tilt moves the hero no further than a light one past the clamp.
-		Host.SetAcceleration(new Vector3(-0.2f, 0f, 0f));
+		console.Execute("tilt -0.2");
 		TestGame.RunTurning(console, 1f);
 		float left = Adventurer.AdventurerTransform.position.x;
 		Assert.InRange(left, -2f, -1f);
-		Host.SetAcceleration(new Vector3(-5f, 0f, 0f));
+		console.Execute("tilt -1");
 		TestGame.RunTurning(console, 1f);
 		Assert.Equal(left, Adventurer.AdventurerTransform.position.x, 1);
-		Host.SetAcceleration(new Vector3(0.2f, 0f, 0f));
+		console.Execute("tilt 0.2");
 		TestGame.RunTurning(console, 1f);
 		Assert.InRange(Adventurer.AdventurerTransform.position.x, 1f, 2f);
-		Host.SetAcceleration(Vector3.zero);
+		console.Execute("tilt 0");
 		TestGame.RunTurning(console, 1f);
 		Assert.InRange(Adventurer.AdventurerTransform.position.x, -0.05f, 0.05f);
 
-		// Off the phone the arrow keys steer (the corners are taken on the way).
+		// Off the phone the arrow keys steer, held a while.
 		Host.Platform = (RuntimePlatform)2;
-		Host.SetKey(KeyCode.LeftArrow, true);
-		TestGame.RunTurning(console, 1.5f);
+		console.Execute("key LeftArrow 0.5");
 		Assert.InRange(Adventurer.AdventurerTransform.position.x, -2f, -0.5f);
-		Host.SetKey(KeyCode.LeftArrow, false);
-		Host.SetKey(KeyCode.RightArrow, true);
-		TestGame.RunTurning(console, 1.5f);
+		console.Execute("key RightArrow 1");
 		Assert.InRange(Adventurer.AdventurerTransform.position.x, 0.5f, 2f);
-		Host.SetKey(KeyCode.RightArrow, false);
 		TestGame.NoExceptions();
 	}
 
@@ -281,7 +277,7 @@ public class RunTests
 	{
 		PlayerConsole console = ToPlainMenu();
 		GameState.Instance.HeadStartCount = 1;
-		Moga_ControllerManager.ConnectController(false);
+		console.Execute("pad connect");
 		Play(console);
 		GameplayPanel panel = GameObject.Find("GameplayPanel").GetComponent<GameplayPanel>();
 		Assert.True(panel.SuperBoost.activeSelf);
@@ -308,7 +304,7 @@ public class RunTests
 	{
 		PlayerConsole console = ToPlainMenu();
 		GameState.Instance.SuperHeadStartCount = 1;
-		Moga_ControllerManager.ConnectController(false);
+		console.Execute("pad connect");
 		Play(console);
 		GameplayPanel panel = GameObject.Find("GameplayPanel").GetComponent<GameplayPanel>();
 		Assert.True(panel.MegaBoost.activeSelf);

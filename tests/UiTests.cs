@@ -135,7 +135,7 @@ public class UiTests
 	{
 		PlayerConsole console = TestGame.ToMainMenu();
 		GameState.Instance.Coins = 1000;
-		Moga_ControllerManager.ConnectController(false);
+		console.Execute("pad connect");
 		console.Execute("wait 0.5");
 		Transform menu = MainMenu;
 		Assert.Equal(1.1f, menu.Find("PlayNowButton").localScale.x, 3);
@@ -203,13 +203,11 @@ public class UiTests
 	public void GamepadInARunSwipesPausesResumesAndWarnsWhenDisconnected()
 	{
 		PlayerConsole console = TestGame.ToRun();
-		Moga_ControllerManager.ConnectController(false);
+		console.Execute("pad connect");
 		console.Execute("wait 5");
 
 		// Y jumps.
-		Host.SetKey(KeyCode.JoystickButton3, true);
-		Host.Step();
-		Host.SetKey(KeyCode.JoystickButton3, false);
+		console.Execute("key JoystickButton3");
 		Assert.Equal(Adventurer.MovementState.Jumping, Adventurer.Instance.movementState);
 		console.Execute("wait 2");
 
@@ -223,7 +221,7 @@ public class UiTests
 		Assert.Equal("GameplayPanel", TestGame.CurrentPanel);
 		Assert.Equal(1f, Time.timeScale);
 
-		Moga_ControllerManager.DisconnectController();
+		console.Execute("pad disconnect");
 		Assert.True(InGameNotification.showing);
 		Assert.Equal("Controller Disconnected", Text("NotificationHeader"));
 		Assert.Equal(0f, Time.timeScale);

@@ -1,5 +1,6 @@
 // Stand-in for the Umeng analytics SDK's Analytics class: nothing is sent anywhere; every call
-// is written as a readable entry to Events, so the host and tests can see what the game reported.
+// is written as a readable entry to Events and through Debug.Log ("Umeng: entry"), so the host,
+// its user and tests can see what the game reported.
 using System.Collections.Generic;
 using System.Globalization;
 
@@ -27,7 +28,9 @@ namespace Umeng
 			{
 				parts[i] = System.Convert.ToString(args[i], CultureInfo.InvariantCulture);
 			}
-			Events.Add(name + "(" + string.Join(", ", parts) + ")");
+			string entry = name + "(" + string.Join(", ", parts) + ")";
+			Events.Add(entry);
+			UnityEngine.Debug.Log("Umeng: " + entry);
 		}
 	}
 }
