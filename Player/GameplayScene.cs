@@ -41,7 +41,10 @@ public static partial class GameplayScene
 		cameraObject.transform.localRotation = Quaternion.Euler(20f, 0f, 0f);
 		roots.Add(cameraOrigin);
 
+		// The GUI camera stands behind the interface, which the game lays out from z 0 to -21 (the
+		// gift bags) and hides at z 1000, past the camera's far plane.
 		GameObject guiCameraObject = new GameObject("GUICamera");
+		guiCameraObject.transform.position = new Vector3(0f, 0f, -30f);
 		guiCamera = guiCameraObject.AddComponent<Camera>();
 		roots.Add(guiCameraObject);
 

@@ -25,9 +25,12 @@ public static partial class GameplayScene
 			restore,
 		};
 
-		// The HUD's pause button: pauses and brings in PausePanel, as the back key does.
+		// The HUD's pause button: pauses and brings in PausePanel, as the back key does. GameplayPanel
+		// puts it at the GUI camera's bottom-right corner less 6.375 in y, in the space of its anchor,
+		// which sits a screen height up: the button shows at the top-right corner.
 		GameplayPanel gameplay = manager.GetComponentInChildren<GameplayPanel>();
-		gameplay.PauseButton = Child(gameplay.gameObject, "PauseButton", Vector3.zero);
+		GameObject anchor = Child(gameplay.gameObject, "PauseButtonAnchor", new Vector3(0f, Screen.height, 0f));
+		gameplay.PauseButton = Child(anchor, "PauseButton", Vector3.zero);
 		UIActionBtn pauseButton = gameplay.PauseButton.AddComponent<UIActionBtn>();
 		pauseButton.scriptWithMethodToInvoke = gameplay;
 		pauseButton.methodToInvoke = "OnBackPressed";

@@ -183,7 +183,8 @@ public static partial class GameplayScene
 		manager.StoreScrollList = store.ScrollList;
 		manager.IAPScrollList = moreCoins.ScrollList;
 
-		GameObject popupObject = Child(root, "FlashSalePopup", new Vector3(1000f, 1000f, 1000f));
+		// Off screen to the right: the manager shows it at x 0, keeping this height and depth.
+		GameObject popupObject = Child(root, "FlashSalePopup", new Vector3(1000f, 0f, -7f));
 		manager.flashSalePopup = popupObject.AddComponent<FlashSalePopup>();
 		Button(popupObject, "FlashSaleYes", manager, "onYesPressed");
 		Button(popupObject, "FlashSaleNo", manager, "hideFlashSalePopup");

@@ -22,6 +22,12 @@ public static partial class GameplayScene
 		// A coin icon on the HUD turns in game time.
 		Child(gameplay.gameObject, "CoinIcon", Vector3.zero).AddComponent<RotateTransform>().axis = RotateTransform.RotationAxis.Y;
 
+		// The run's head-start buttons: off screen until the run's intro shows those owned there.
+		Child(gameplay.gameObject, "SuperBoost", new Vector3(1000f, 1000f, 0f));
+		Child(gameplay.gameObject, "MegaBoost", new Vector3(1000f, 1000f, 0f));
+		gameplay.SuperBoost = UiButton(gameplay.gameObject, "SuperBoost", gameplay, "OnSuperBoostPressed").gameObject;
+		gameplay.MegaBoost = UiButton(gameplay.gameObject, "MegaBoost", gameplay, "OnMegaBoostPressed").gameObject;
+
 		// Gamepad: the HUD only blocks (A is a swipe in a run), its one group the pause button (the
 		// nub's moves, which steer, step through a group); the pause panel resumes.
 		Gamepad<PanelGamepadInputBlocker>(gameplay.gameObject).buttonGroups.Add(Group(gameplay.PauseButton.GetComponent<UIActionBtn>()));

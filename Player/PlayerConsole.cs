@@ -1,18 +1,25 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Text;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// The Player's command handling, one command a line (tap, type, swipe, touch, tilt, key, pad, app,
-/// net, wait, quit), as the console program and the tests feed it. Each command returns one status
-/// line: current panel, coins (banked, and this run's), grubs, score, distance and the adventurer's
-/// movement state.
+/// net, show, wait, quit), as the console program and the tests feed it. Each command returns one
+/// status line: current panel, coins (banked, and this run's), grubs, score, distance and the
+/// adventurer's movement state; `show` puts its lines above it.
 /// </summary>
 public class PlayerConsole
 {
 	// Length of a swipe in pixels (the input manager needs more than 30).
 	public const float SwipeLength = 200f;
+
+	// The GUI camera sees what lies inside its pixel rectangle, in front of it and nearer than its
+	// far plane (1000, a Unity camera's default).
+	public const float FarPlane = 1000f;
 
 	public bool QuitRequested { get; private set; }
 
@@ -37,12 +44,17 @@ public class PlayerConsole
 		return new PlayerConsole();
 	}
 
-	/// <summary>Runs one command line and returns the status line (an error line for a bad command).</summary>
+	/// <summary>
+	/// Runs one command line and returns the status line, after an error or refusal on the same
+	/// line, or after lines of its own (a reply that ends with a line break, as `show`'s).
+	/// </summary>
 	public string Execute(string line)
 	{
-		string error = Run(line == null ? "quit" : line.Trim());
+		string reply = Run(line == null ? "quit" : line.Trim());
 		string status = Status();
-		return error == null ? status : error + " | " + status;
+		if (reply == null)
+			return status;
+		return reply.EndsWith("\n") ? reply + status : reply + " | " + status;
 	}
 
 	private string Run(string line)
@@ -88,6 +100,8 @@ public class PlayerConsole
 				return "error: net on|off";
 			Host.InternetReachability = argument == "on" ? NetworkReachability.ReachableViaCarrierDataNetwork : NetworkReachability.NotReachable;
 			return null;
+		case "show":
+			return Show(argument);
 		case "wait":
 			float seconds;
 			if (!Number(argument, out seconds) || seconds < 0f)
@@ -111,8 +125,10 @@ public class PlayerConsole
 
 	/// <summary>
 	/// Taps the kit control on the active object of that name (`tap NAME X`: with the finger at
-	/// world x X, e.g. on one side of a buy bar); without one, sends the name as a message to the
-	/// current panel, as the button wired to it would.
+	/// world x X, e.g. on one side of a buy bar), or else the control under the current panel wired
+	/// to call the panel's handler of that name; a control off screen does not take the tap. Only
+	/// when no control is wired to the handler is the name sent as a message to the current panel,
+	/// as the button wired to it would.
 	/// </summary>
 	private string Tap(string name)
 	{
@@ -123,8 +139,18 @@ public class PlayerConsole
 		int space = name.LastIndexOf(' ');
 		if (control == null && space > 0 && Number(name.Substring(space + 1), out x))
 			control = GameObject.Find(name.Substring(0, space).TrimEnd());
-		if (control != null && (control.GetComponent<UIButton>() != null || control.GetComponent<UITextField>() != null))
+		UIPanelBase panel = UIPanelManager.instance != null ? UIPanelManager.instance.CurrentPanel : null;
+		if (control == null || (control.GetComponent<UIButton>() == null && control.GetComponent<UITextField>() == null))
 		{
+			List<GameObject> wired = new List<GameObject>();
+			if (panel != null)
+				WiredControls(panel.transform, panel.gameObject, name, wired);
+			control = wired.Find(OnScreen) ?? (wired.Count > 0 ? wired[0] : null);
+		}
+		if (control != null)
+		{
+			if (!OnScreen(control))
+				return "tap: " + name + " is not on screen";
 			Vector3 point = control.transform.position;
 			if (!float.IsNaN(x))
 				point.x = x;
@@ -132,11 +158,65 @@ public class PlayerConsole
 				return "tap: " + name + " did not take the tap";
 			return null;
 		}
-		UIPanelBase panel = UIPanelManager.instance != null ? UIPanelManager.instance.CurrentPanel : null;
 		if (panel == null)
 			return "error: no control or panel for " + name;
 		panel.gameObject.SendMessage(name, SendMessageOptions.DontRequireReceiver);
 		return null;
+	}
+
+	// The buttons under t, active or not, that call the handler on the panel.
+	private static void WiredControls(Transform t, GameObject panel, string handler, List<GameObject> found)
+	{
+		UIButton button = t.GetComponent<UIButton>();
+		if (button != null && button.methodToInvoke == handler && button.scriptWithMethodToInvoke != null && button.scriptWithMethodToInvoke.gameObject == panel)
+			found.Add(t.gameObject);
+		for (int i = 0; i < t.GetChildCount(); i++)
+			WiredControls(t.GetChild(i), panel, handler, found);
+	}
+
+	/// <summary>Active, and inside the GUI camera's view (everything active, in a scene without one).</summary>
+	private static bool OnScreen(GameObject go)
+	{
+		if (!go.active)
+			return false;
+		GameObject cameraObject = GameObject.Find("GUICamera");
+		Camera camera = cameraObject != null ? cameraObject.GetComponent<Camera>() : null;
+		if (camera == null)
+			return true;
+		Vector3 point = camera.WorldToScreenPoint(go.transform.position);
+		Rect view = camera.pixelRect;
+		return point.x >= view.x && point.x <= view.x + view.width && point.y >= view.y && point.y <= view.y + view.height
+			&& point.z > 0f && point.z < FarPlane;
+	}
+
+	/// <summary>
+	/// Each non-empty text (SpriteText, UI Text, text field) on screen under the object of that
+	/// name, or anywhere, one a line as `object: text`.
+	/// </summary>
+	private string Show(string name)
+	{
+		GameObject under = name.Length > 0 ? GameObject.Find(name) : null;
+		if (name.Length > 0 && under == null)
+			return "error: no active object " + name;
+		StringBuilder lines = new StringBuilder();
+		foreach (UnityEngine.Object found in UnityEngine.Object.FindObjectsOfType(typeof(MonoBehaviour)))
+		{
+			string text = found is SpriteText ? ((SpriteText)found).Text
+				: found is Text ? ((Text)found).text
+				: found is UITextField ? ((UITextField)found).Text : null;
+			GameObject go = ((Component)found).gameObject;
+			if (!string.IsNullOrEmpty(text) && (under == null || IsUnder(go.transform, under.transform)) && OnScreen(go))
+				lines.Append(go.name).Append(": ").Append(text.Replace("\n", " ")).Append('\n');
+		}
+		return lines.Length > 0 ? lines.ToString() : "show: no text on screen";
+	}
+
+	private static bool IsUnder(Transform t, Transform parent)
+	{
+		for (; t != null; t = t.parent)
+			if (t == parent)
+				return true;
+		return false;
 	}
 
 	private string TypeText(string argument)

@@ -288,10 +288,15 @@ public class RunTests
 		Assert.Equal(0, GameState.Instance.SuperHeadStartCount);
 		Assert.Equal(Adventurer.MovementState.Running, State);
 
+		// Its button: none owned, no tap; the owned one glides, then is gone.
+		Assert.StartsWith("tap: OnMegaBoostPressed is not on screen", console.Execute("tap OnMegaBoostPressed"));
 		console.Execute("tap OnSuperBoostPressed");
 		Assert.Equal(Adventurer.MovementState.Paragliding, State);
 		Assert.Equal(0, GameState.Instance.HeadStartCount);
 		Assert.False(panel.SuperBoost.activeSelf);
+		Assert.StartsWith("tap: OnSuperBoostPressed is not on screen", console.Execute("tap OnSuperBoostPressed"));
+		Assert.Equal(0, GameState.Instance.HeadStartCount);
+		Assert.Equal(0, GameState.Instance.SuperHeadStartCount);
 		console.Execute("wait 13");
 		Assert.Equal(Adventurer.MovementState.Paragliding, State);
 		console.Execute("wait 0.5");

@@ -221,11 +221,15 @@ public class UiTests
 		Assert.Equal("GameplayPanel", TestGame.CurrentPanel);
 		Assert.Equal(1f, Time.timeScale);
 
+		// The notification is out of view until the controller goes: no tap, no text shown.
+		Assert.StartsWith("tap: NotificationOkButton is not on screen", console.Execute("tap NotificationOkButton"));
+		Assert.StartsWith("show: no text on screen", console.Execute("show InGameNotification"));
 		console.Execute("pad disconnect");
 		Assert.True(InGameNotification.showing);
-		Assert.Equal("Controller Disconnected", Text("NotificationHeader"));
+		Assert.StartsWith("NotificationHeader: Controller Disconnected\n", console.Execute("show InGameNotification"));
 		Assert.Equal(0f, Time.timeScale);
 		console.Execute("tap NotificationOkButton");
+		Assert.StartsWith("show: no text on screen", console.Execute("show InGameNotification"));
 		console.Execute("wait 4");
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Equal("GameplayPanel", TestGame.CurrentPanel);
