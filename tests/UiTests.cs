@@ -135,7 +135,7 @@ public class UiTests
 	{
 		PlayerConsole console = TestGame.ToMainMenu();
 		GameState.Instance.Coins = 1000;
-		Moga_ControllerManager.ConnectController(false);
+		console.Execute("pad connect");
 		console.Execute("wait 0.5");
 		Transform menu = MainMenu;
 		Assert.Equal(1.1f, menu.Find("PlayNowButton").localScale.x, 3);
@@ -203,13 +203,11 @@ public class UiTests
 	public void GamepadInARunSwipesPausesResumesAndWarnsWhenDisconnected()
 	{
 		PlayerConsole console = TestGame.ToRun();
-		Moga_ControllerManager.ConnectController(false);
+		console.Execute("pad connect");
 		console.Execute("wait 5");
 
 		// Y jumps.
-		Host.SetKey(KeyCode.JoystickButton3, true);
-		Host.Step();
-		Host.SetKey(KeyCode.JoystickButton3, false);
+		console.Execute("key JoystickButton3");
 		Assert.Equal(Adventurer.MovementState.Jumping, Adventurer.Instance.movementState);
 		console.Execute("wait 2");
 
@@ -223,11 +221,15 @@ public class UiTests
 		Assert.Equal("GameplayPanel", TestGame.CurrentPanel);
 		Assert.Equal(1f, Time.timeScale);
 
-		Moga_ControllerManager.DisconnectController();
+		// The notification is out of view until the controller goes: no tap, no text shown.
+		Assert.StartsWith("tap: NotificationOkButton is not on screen", console.Execute("tap NotificationOkButton"));
+		Assert.StartsWith("show: no text on screen", console.Execute("show InGameNotification"));
+		console.Execute("pad disconnect");
 		Assert.True(InGameNotification.showing);
-		Assert.Equal("Controller Disconnected", Text("NotificationHeader"));
+		Assert.StartsWith("NotificationHeader: Controller Disconnected\n", console.Execute("show InGameNotification"));
 		Assert.Equal(0f, Time.timeScale);
 		console.Execute("tap NotificationOkButton");
+		Assert.StartsWith("show: no text on screen", console.Execute("show InGameNotification"));
 		console.Execute("wait 4");
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Equal("GameplayPanel", TestGame.CurrentPanel);
