@@ -47,7 +47,8 @@ public static partial class GameplayScene
 	/// <summary>
 	/// The level select's plain gift-bag popup and the three bags it registers; each bag holds a
 	/// coins and a grubs item (the local tyrant bag also three hatchets) and a buy button
-	/// "&lt;bag&gt;BuyButton".
+	/// "&lt;bag&gt;BuyButton"; the three bags also carry the close button the level select wires
+	/// ("greenGiftBagBtn", "overflowGiftBagBtn", "localTyrantGiftBagBtn").
 	/// </summary>
 	static void BuildGiftBags(GameObject root, LevelSelectPanel levelSelect)
 	{
@@ -56,6 +57,14 @@ public static partial class GameplayScene
 		levelSelect.overflowGiftBag = GiftBagPopupObject(root, "GiftBagOverflow", 20000, 30, null);
 		levelSelect.localTyrantGiftBag = GiftBagPopupObject(root, "GiftBagLocalTyrant", 50000, 80,
 			RewardStoreItem("GiftBagHatchet", GameState.SaveKey.HatchetCount));
+		levelSelect.greenGiftBagBtn = CloseButton(levelSelect.greenGiftBag, "greenGiftBagBtn");
+		levelSelect.overflowGiftBagBtn = CloseButton(levelSelect.overflowGiftBag, "overflowGiftBagBtn");
+		levelSelect.localTyrantGiftBagBtn = CloseButton(levelSelect.localTyrantGiftBag, "localTyrantGiftBagBtn");
+	}
+
+	static UIActionBtn CloseButton(GiftBagPopup bag, string name)
+	{
+		return Child(bag.gameObject, name, Vector3.zero).AddComponent<UIActionBtn>();
 	}
 
 	static GiftBagPopup GiftBagPopupObject(GameObject parent, string name, int coins, int grubs, StoreItem hatchet)

@@ -69,6 +69,20 @@ public class StoreTests
 	}
 
 	[Fact]
+	public void GiftBagShownOverTheStoreClosesWithItsOwnButton()
+	{
+		PlayerConsole console = ToStore(100);
+		console.Execute("tap BuyMegaCoinLevel");
+		Assert.True(GameState.greenGiftBag.gameObject.activeSelf);
+		int calls = CarrierBilling.Calls.Count;
+		console.Execute("tap greenGiftBagBtn");
+		Assert.False(GameState.greenGiftBag.gameObject.activeSelf);
+		console.Execute("tap GiftBagGreenBuyButton");
+		Assert.Equal(calls, CarrierBilling.Calls.Count);
+		TestGame.NoExceptions();
+	}
+
+	[Fact]
 	public void UtilityTapSidePicksCoinsOrGrubsAndShortGrubsShowTheirPopup()
 	{
 		PlayerConsole console = ToStore(600, 1);
