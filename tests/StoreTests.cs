@@ -138,7 +138,7 @@ public class StoreTests
 		console.Execute("tap BuyGearFlare");
 		Assert.True(GameState.Instance.GetBool(GameState.SaveKey.GearFlare));
 		Assert.Equal(Shown, Store.GearPopup.localPosition);
-		Assert.Contains("StorePanel.Item.GearFlare", Store.GearEquipText.Text);
+		Assert.Contains("replace Flare.", Store.GearEquipText.Text);
 		console.Execute("tap OnSlot1Pressed");
 		Assert.Equal(StoreItem.Gear.Flare, GameState.Instance.GetGearAtIndex(1));
 		Assert.NotEqual(Shown, Store.GearPopup.localPosition);
