@@ -319,7 +319,7 @@ public static partial class GameplayScene
 
 	/// <summary>
 	/// "BackgroundLoadingScene": the loader, given the prefabs of the later stages and
-	/// environments under the names GameWorld uses for them.
+	/// environments under the names GameWorld uses for them; the Swamp's gaps are its gator pits.
 	/// </summary>
 	public static void BuildBackgroundLoading()
 	{
@@ -342,5 +342,6 @@ public static partial class GameplayScene
 				field.SetValue(loader, array);
 			}
 		}
+		loader.GapPrefabs[(int)GameWorld.Environment.Swamp] = Prefab("SwampGapPrefab");
 	}
 }

@@ -52,9 +52,11 @@ public static partial class GameplayScene
 		Piece("IntersectionPrefabs", PlatformPiece.PlatformType.Intersection, new[] { turnEntry, left, right }, Turn("Untagged"));
 		Piece("JumpPrefabs", PlatformPiece.PlatformType.Jump, new[] { Entry(l), Exit(l) }, Deadly(0f, 0.5f));
 		Piece("RunningLogPrefabs", PlatformPiece.PlatformType.Jump, new[] { Entry(l), Exit(l) }, Deadly(0f, 0.5f));
-		PlatformPiece gap = Piece("GapPrefabs", PlatformPiece.PlatformType.Gap, new[] { Entry(l), Exit(l) },
-			new Box("Gap", new Vector3(0f, -1f, 0f), new Vector3(3f, 2.4f, 3f)));
-		AddBridge(gap);
+		Box pit = new Box("Gap", new Vector3(0f, -1f, 0f), new Vector3(3f, 2.4f, 3f));
+		AddBridge(Piece("GapPrefabs", PlatformPiece.PlatformType.Gap, new[] { Entry(l), Exit(l) }, pit));
+		// The Swamp's pits hold gators: a box over the pit at jump height, above a running hero's head.
+		AddBridge(Piece("SwampGapPrefab", PlatformPiece.PlatformType.Gap, new[] { Entry(l), Exit(l) }, pit,
+			new Box("Gator", new Vector3(0f, 3f, 0f), new Vector3(3f, 2f, 3f))));
 		Breakable(Piece("ForcedSlidePrefabs", PlatformPiece.PlatformType.Straight, new[] { Entry(l), Exit(l) }, Deadly(0.6f, 2f))).IsTreeObstacle = true;
 		Breakable(Piece("SlidePrefabs", PlatformPiece.PlatformType.Straight, new[] { Entry(l), Exit(l) }, Deadly(0.6f, 2f))).IsRockArchObstacle = true;
 		Piece("TripPrefabs", PlatformPiece.PlatformType.Straight, new[] { Entry(l), Exit(l) },

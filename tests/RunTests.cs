@@ -274,6 +274,24 @@ public class RunTests
 		TestGame.NoExceptions();
 	}
 
+	[Fact]
+	public void JumpingASwampPitCountsAGatorRunningIntoItDoesNot()
+	{
+		PlayerConsole console = ToPlainMenu();
+		Play(console);
+		PrefabCache pits = GameWorld.Instance.GapCaches[(int)GameWorld.Environment.Swamp];
+		LayAhead(pits, 6f);
+		console.Execute("swipe up");
+		console.Execute("wait 1");
+		Assert.Equal(Adventurer.MovementState.Running, State);
+		Assert.Equal(1, GameState.Instance.TotalGatorsJumped);
+		LayAhead(pits, 8f);
+		console.Execute("wait 0.5");
+		Assert.Equal(Adventurer.MovementState.Falling, State);
+		Assert.Equal(1, GameState.Instance.TotalGatorsJumped);
+		TestGame.NoExceptions();
+	}
+
 	// ---- head starts ----
 
 	[Fact]
