@@ -69,6 +69,20 @@ public class StoreTests
 	}
 
 	[Fact]
+	public void GiftBagShownOverTheStoreClosesWithItsOwnButton()
+	{
+		PlayerConsole console = ToStore(100);
+		console.Execute("tap BuyMegaCoinLevel");
+		Assert.True(GameState.greenGiftBag.gameObject.activeSelf);
+		int calls = CarrierBilling.Calls.Count;
+		console.Execute("tap greenGiftBagBtn");
+		Assert.False(GameState.greenGiftBag.gameObject.activeSelf);
+		console.Execute("tap GiftBagGreenBuyButton");
+		Assert.Equal(calls, CarrierBilling.Calls.Count);
+		TestGame.NoExceptions();
+	}
+
+	[Fact]
 	public void UtilityTapSidePicksCoinsOrGrubsAndShortGrubsShowTheirPopup()
 	{
 		PlayerConsole console = ToStore(600, 1);
@@ -124,7 +138,7 @@ public class StoreTests
 		console.Execute("tap BuyGearFlare");
 		Assert.True(GameState.Instance.GetBool(GameState.SaveKey.GearFlare));
 		Assert.Equal(Shown, Store.GearPopup.localPosition);
-		Assert.Contains("StorePanel.Item.GearFlare", Store.GearEquipText.Text);
+		Assert.Contains("replace Flare.", Store.GearEquipText.Text);
 		console.Execute("tap OnSlot1Pressed");
 		Assert.Equal(StoreItem.Gear.Flare, GameState.Instance.GetGearAtIndex(1));
 		Assert.NotEqual(Shown, Store.GearPopup.localPosition);
