@@ -713,12 +713,7 @@ namespace UnityEngine
 		internal static void LoadNow(int index, bool additive)
 		{
 			if (!additive)
-			{
-				foreach (GameObject go in SceneObjects())
-					if (go.transform.parentTransform == null)
-						DestroyNow(go);
-				overlaps.Clear();
-			}
+				UnloadScene();
 			deferDepth++;
 			try
 			{
@@ -837,9 +832,16 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in behaviours.ToArray())
 				if (mb.live && !mb.destroyed)
 					CallLifecycle(mb, "OnApplicationQuit");
+			UnloadScene();
+		}
+
+		// Every object in the scene disabled and destroyed, as a non-additive load or a quit does.
+		private static void UnloadScene()
+		{
 			foreach (GameObject go in SceneObjects())
 				if (go.transform.parentTransform == null)
 					DestroyNow(go);
+			overlaps.Clear();
 		}
 
 		// ---- trigger physics ----
