@@ -28,17 +28,6 @@ public static partial class GameplayScene
 		gameplay.IsBuyCoins = Offer(gameplay, "IsBuyCoins", "BuyCoinYes", "BuyCoinNo");
 		gameplay.IsBuyGrubs = Offer(gameplay, "IsBuyGrubs", "BuyGrubYes", "BuyGrubNo");
 
-		// The stampede piece: animals running across between its start and end, with their loop.
-		GameObject stampedeObject = Child(Prefab("StampedePrefabs"), "Stampede", Vector3.zero);
-		stampedeObject.AddComponent<AudioSource>();
-		Stampede stampede = stampedeObject.AddComponent<Stampede>();
-		stampede.SndSfxStampede = Clip("SfxStampede");
-		stampede.StartTransform = Child(stampedeObject, "StampedeStart", new Vector3(50f, 0f, 0f)).transform;
-		stampede.EndTransform = Child(stampedeObject, "StampedeEnd", new Vector3(-50f, 0f, 0f)).transform;
-		stampede.AnimalTransforms = new Transform[3];
-		for (int i = 0; i < stampede.AnimalTransforms.Length; i++)
-			stampede.AnimalTransforms[i] = Child(stampedeObject, "StampedeAnimal" + i, new Vector3(40f - 30f * i, 0f, 0f)).transform;
-
 		// The mining cart the hero rides in a Forest gully, in each hero mesh.
 		for (int i = 0; i < CharacterCount; i++)
 			Child((GameObject)Resources.Load("AdventurerMesh-" + i), "MiningCart", Vector3.zero).AddComponent<MiningCart>();

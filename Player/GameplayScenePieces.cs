@@ -64,7 +64,6 @@ public static partial class GameplayScene
 		Piece("ForestPlatformWaterfallPrefab", PlatformPiece.PlatformType.Straight, new[] { Entry(l), Exit(l) },
 			new Box("Deadly", new Vector3(-1.5f, 1f, 0f), new Vector3(1.5f, 2f, 2f)));
 		Piece("TunnelTowerPrefabs", PlatformPiece.PlatformType.Straight, new[] { Entry(l), Exit(l) }, Whole("Tunnel", l)).IsTunnelTower = true;
-		Piece("StampedePrefabs", PlatformPiece.PlatformType.Stampede, new[] { Entry(l), Exit(l) });
 
 		// Gully.
 		Piece("GullyStraightPrefabs", PlatformPiece.PlatformType.Straight, new[] { Entry(l), Exit(l) });

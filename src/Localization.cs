@@ -7,8 +7,9 @@ using UnityEngine;
 /// The game's string table. Texts are looked up by key with Get; a key missing from the table is
 /// returned as it is. The table is the tab-separated file Localization.txt (one "key&lt;TAB&gt;text"
 /// a line) shipped beside the game's assembly. When no Localization is in the scene, the first use
-/// of instance creates one. Setting currentLanguage loads that language's table; when it replaces
-/// another, onLanguageChanged is raised and every object is sent the "OnLocalize" message.
+/// of instance creates one. There is one table for every language: setting currentLanguage reads it
+/// again and records the language; when that replaces another, onLanguageChanged is raised and
+/// every object is sent the "OnLocalize" message.
 /// </summary>
 public class Localization : MonoBehaviour
 {

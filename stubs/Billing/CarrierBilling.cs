@@ -13,15 +13,12 @@ public static class CarrierBilling
 	public const string FailKey = "100000";
 	public const string PaidKey = "0";
 	public const string ExitKey = "exit";
-	public const string StayKey = "cancel";
 
 	// The carrier this SDK bills through (host/tests may change it).
 	public static Platform Carrier = Platform.Move;
 
-	// Host/test hooks: whether the next charge answers paid (one charge only), and whether the
-	// player confirms the exit dialog.
+	// Test hook: whether the next charge answers paid (one charge only).
 	static bool payNext;
-	public static bool ExitConfirmed = true;
 
 	// Every call the bridge made, e.g. "Pay Coins3000 RecvAndroidMessage" or "MoreGames".
 	public static List<string> Calls = new List<string>();
@@ -54,7 +51,7 @@ public static class CarrierBilling
 	public static void ShowExitDialog(string receiverName)
 	{
 		Calls.Add("ShowExitDialog " + receiverName);
-		Answer(receiverName, ExitConfirmed ? ExitKey : StayKey);
+		Answer(receiverName, ExitKey);
 	}
 
 	public static void MoreGames()
