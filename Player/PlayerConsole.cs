@@ -10,7 +10,8 @@ using UnityEngine.UI;
 /// The Player's command handling, one command a line (tap, type, swipe, touch, tilt, key, pad, app,
 /// net, show, wait, quit), as the console program and the tests feed it. Each command returns one
 /// status line: current panel, coins (banked, and this run's), grubs, score, distance and the
-/// adventurer's movement state; `show` puts its lines above it.
+/// adventurer's movement state, and during a run what is ahead and the environment; `show` puts
+/// its lines above it.
 /// </summary>
 public class PlayerConsole
 {
@@ -306,8 +307,73 @@ public class PlayerConsole
 			return QuitRequested ? "panel=- (quit)" : "panel=- (loading)";
 		GameState state = GameState.Instance;
 		string movement = Adventurer.Instance != null ? Adventurer.Instance.movementState.ToString() : "-";
-		return string.Format(CultureInfo.InvariantCulture,
+		string line = string.Format(CultureInfo.InvariantCulture,
 			"panel={0} coins={1} runCoins={2} grubs={3} score={4} distance={5} state={6}",
 			panel, state.Coins, state.CurrentCoins, state.GrubCount, state.CurrentScore, state.CurrentDistance, movement);
+		if (panel == "GameplayPanel" && Adventurer.Instance != null && GameWorld.Instance != null)
+			line += " ahead=" + Ahead(Adventurer.Instance.transform) + " env=" + GameWorld.Instance.EnvironmentBeingDisplayed;
+		return line;
+	}
+
+	// How far to either side of the hero a thing still lies on its way: the width of a piece. What
+	// lies past a turn is farther off to the side.
+	public const float WayHalfWidth = 4f;
+
+	/// <summary>
+	/// The nearest thing in front of the hero on its way, as NAME@Nm, or "-": an active piece where
+	/// the way turns, splits or changes (its type, measured to where it begins or turns), or an enabled
+	/// obstacle trigger of another piece (its tag, measured to its near face).
+	/// </summary>
+	private static string Ahead(Transform hero)
+	{
+		Vector3 forward = hero.rotation * Vector3.forward;
+		Vector3 side = hero.rotation * Vector3.right;
+		string nearest = "-";
+		float best = float.MaxValue;
+		foreach (UnityEngine.Object found in UnityEngine.Object.FindObjectsOfType(typeof(PlatformPiece)))
+		{
+			PlatformPiece piece = (PlatformPiece)found;
+			switch (piece.PieceType)
+			{
+			case PlatformPiece.PlatformType.Straight:
+			case PlatformPiece.PlatformType.StraightNoCoins:
+			case PlatformPiece.PlatformType.Jump:
+			case PlatformPiece.PlatformType.Gap:
+			case PlatformPiece.PlatformType.SlideAndJump:
+				// A gator over its pit comes after the pit in the piece's boxes and names it.
+				foreach (BoxCollider box in piece.BoxColliders)
+				{
+					string tag = box.tag;
+					if (!box.enabled || (tag != "Gap" && tag != "Trip" && tag != "Slide" && tag != "Deadly" && tag != "Gator"))
+						continue;
+					Vector3 centre = box.transform.localToWorldMatrix.MultiplyPoint3x4(box.center) - hero.position;
+					Quaternion turn = box.transform.rotation;
+					float half = (Mathf.Abs(Vector3.Dot(turn * Vector3.right, forward)) * box.size.x
+						+ Mathf.Abs(Vector3.Dot(turn * Vector3.up, forward)) * box.size.y
+						+ Mathf.Abs(Vector3.Dot(turn * Vector3.forward, forward)) * box.size.z) / 2f;
+					Nearer(Vector3.Dot(centre, forward) - half, Vector3.Dot(centre, side), tag, ref best, ref nearest);
+				}
+				break;
+			default:
+				// A turn is where its trigger stands: the game turns the hero there.
+				Vector3 at = piece.ConnectionTransforms[0].position;
+				foreach (BoxCollider box in piece.BoxColliders)
+					if (box.tag == "Untagged" || box.tag == "Gully")
+						at = box.transform.position;
+				at -= hero.position;
+				Nearer(Vector3.Dot(at, forward), Vector3.Dot(at, side), piece.PieceType.ToString(), ref best, ref nearest);
+				break;
+			}
+		}
+		return nearest;
+	}
+
+	private static void Nearer(float ahead, float aside, string name, ref float best, ref string nearest)
+	{
+		if (ahead > 0f && ahead <= best && Mathf.Abs(aside) < WayHalfWidth)
+		{
+			best = ahead;
+			nearest = name + "@" + Mathf.FloorToInt(ahead) + "m";
+		}
 	}
 }

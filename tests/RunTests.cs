@@ -33,10 +33,10 @@ public class RunTests
 		GameState.Instance.SetGearAtIndex(0, StoreItem.Gear.RocketShoes);
 		Play(console);
 
-		Assert.EndsWith("state=Jumping", console.Execute("swipe up"));
+		Assert.Contains("state=Jumping ", console.Execute("swipe up"));
 		console.Execute("wait 1");
 		Assert.Equal(Adventurer.MovementState.Running, State);
-		Assert.EndsWith("state=Sliding", console.Execute("swipe down"));
+		Assert.Contains("state=Sliding ", console.Execute("swipe down"));
 		console.Execute("wait 1.2");
 		Assert.Equal(Adventurer.MovementState.Running, State);
 
