@@ -31,6 +31,8 @@ public static partial class GameplayScene
 	static Vector3 Exit(float length) { return new Vector3(0f, 0f, length / 2f); }
 
 	static Box Deadly(float y, float height) { return new Box("Deadly", new Vector3(0f, y + height / 2f, 0f), new Vector3(3f, height, 0.5f)); }
+	/// <summary>Where a sliding hero passes under an obstacle: from the ground up to its underside, from 1 m before it.</summary>
+	static Box Slide(float height) { return new Box("Slide", new Vector3(0f, height / 2f, -0.5f), new Vector3(4f, height, 1.5f)); }
 	static Box Turn(string tag) { return new Box(tag, new Vector3(0f, 1f, -4f), new Vector3(4f, 4f, 10f)); }
 	static Box Whole(string tag, float length) { return new Box(tag, new Vector3(0f, 1f, 0f), new Vector3(4f, 6f, length)); }
 
@@ -57,8 +59,8 @@ public static partial class GameplayScene
 		// The Swamp's pits hold gators: a box over the pit at jump height, above a running hero's head.
 		AddBridge(Piece("SwampGapPrefab", PlatformPiece.PlatformType.Gap, new[] { Entry(l), Exit(l) }, pit,
 			new Box("Gator", new Vector3(0f, 3f, 0f), new Vector3(3f, 2f, 3f))));
-		Breakable(Piece("ForcedSlidePrefabs", PlatformPiece.PlatformType.Straight, new[] { Entry(l), Exit(l) }, Deadly(0.6f, 2f))).IsTreeObstacle = true;
-		Breakable(Piece("SlidePrefabs", PlatformPiece.PlatformType.Straight, new[] { Entry(l), Exit(l) }, Deadly(0.6f, 2f))).IsRockArchObstacle = true;
+		Breakable(Piece("ForcedSlidePrefabs", PlatformPiece.PlatformType.Straight, new[] { Entry(l), Exit(l) }, Deadly(0.6f, 2f), Slide(0.6f))).IsTreeObstacle = true;
+		Breakable(Piece("SlidePrefabs", PlatformPiece.PlatformType.Straight, new[] { Entry(l), Exit(l) }, Deadly(0.6f, 2f), Slide(0.6f))).IsRockArchObstacle = true;
 		Piece("TripPrefabs", PlatformPiece.PlatformType.Straight, new[] { Entry(l), Exit(l) },
 			new Box("Trip", new Vector3(0f, 0.15f, 0f), new Vector3(3f, 0.3f, 0.5f)));
 		Piece("ForestPlatformWaterfallPrefab", PlatformPiece.PlatformType.Straight, new[] { Entry(l), Exit(l) },

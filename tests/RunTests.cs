@@ -218,8 +218,9 @@ public class RunTests
 		GameState.Instance.HerculesCount = 1;
 		Play(console);
 
+		// Running into it with a hatchet skips the tree's slide box: no camera dip.
 		PlatformPiece tree = LayAhead(GameWorld.Instance.ForcedSlideCaches[0], 8f);
-		console.Execute("wait 1");
+		Assert.False(CameraDipsWithin(console, 1f));
 		Assert.Equal(0, GameState.Instance.HatchetCount);
 		Assert.True(tree.BrokenObject.activeSelf);
 		Assert.False(tree.UnbrokenObject.activeSelf);
@@ -234,6 +235,32 @@ public class RunTests
 		LayAhead(GameWorld.Instance.ForcedSlideCaches[0], 8f);
 		console.Execute("wait 1");
 		Assert.Equal(Adventurer.MovementState.Crashing, State);
+		TestGame.NoExceptions();
+	}
+
+	/// <summary>Whether the camera origin pitches down, as entering a slide box tweens it, within the given seconds.</summary>
+	static bool CameraDipsWithin(PlayerConsole console, float seconds)
+	{
+		bool dipped = false;
+		for (float t = 0f; t < seconds; t += 0.1f)
+		{
+			console.Execute("wait 0.1");
+			float pitch = GameWorld.Instance.CameraOrigin.localEulerAngles.x;
+			dipped |= pitch > 180f && pitch < 359f;
+		}
+		return dipped;
+	}
+
+	[Fact]
+	public void SlidingUnderARockArchPassesItThroughItsSlideBox()
+	{
+		PlayerConsole console = ToPlainMenu();
+		Play(console);
+		LayAhead(GameWorld.Instance.SlideCaches[0], 8f);
+		console.Execute("swipe down");
+		Assert.True(CameraDipsWithin(console, 1f));
+		console.Execute("wait 0.5");
+		Assert.Equal(Adventurer.MovementState.Running, State);
 		TestGame.NoExceptions();
 	}
 
