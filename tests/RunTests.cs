@@ -242,12 +242,11 @@ public class RunTests
 	static bool CameraDipsWithin(PlayerConsole console, float seconds)
 	{
 		bool dipped = false;
-		for (float t = 0f; t < seconds; t += 0.1f)
+		TestGame.RunTurning(console, seconds, () =>
 		{
-			console.Execute("wait 0.1");
 			float pitch = GameWorld.Instance.CameraOrigin.localEulerAngles.x;
 			dipped |= pitch > 180f && pitch < 359f;
-		}
+		});
 		return dipped;
 	}
 
