@@ -457,7 +457,7 @@ public class GameState
 			long earned = value - GetLong(SaveKey.Coins);
 			
 			if (earned >= 0)
-				CoinsEarned += value;
+				CoinsEarned += earned;
 			else
 				CoinsSpent += -earned;
 			

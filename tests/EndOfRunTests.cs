@@ -179,6 +179,8 @@ public class EndOfRunTests
 		Assert.True(distance > 10);
 		Assert.Equal(500 + coins, state.Coins);
 		Assert.Equal(1000 + coins, state.TotalCoins);
+		// The session's coins earned count each gain once: the 500 given, then the run's coins.
+		Assert.Equal(500 + coins, state.CoinsEarned);
 		Assert.Equal(coins, state.MostCoins);
 		Assert.Equal(distance, state.LongestRun);
 		Assert.Equal(distance, state.TotalDistance);
