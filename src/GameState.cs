@@ -552,17 +552,17 @@ public class GameState
 	}
 
 	/// <summary>
-	/// Indices 0-7 map to key 19 + index (index 3 gives 22). Above 7, the index maps to 102 + index
-	/// - 7 (index 8 gives 103, Character8). This must stay the inverse of GetCharacterIndex.
+	/// Indices 0-6 map to key 19 + index (index 3 gives 22). Above 6, the index maps to 102 + index
+	/// - 7 (index 7 gives 102, Character7). This must stay the inverse of GetCharacterIndex.
 	/// </summary>
 	public static SaveKey GetCharacterSaveKey(int index)
 	{
 		int num = index;
 		
-		if(index > 7)
+		if(index > 6)
 			num = (102 + index - 7);
 		else
-			num = (19 + index);//characer index(0-7) -- znumber(19-26)
+			num = (19 + index);//characer index(0-6) -- znumber(19-25)
 
 		return (GameState.SaveKey)num;
 	}
