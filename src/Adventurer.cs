@@ -2108,7 +2108,6 @@ public class Adventurer : MonoBehaviour
                     if (isCloseToAnimal)
                     {
                         BeginTripCrash();
-                        FireEventBeginEaten();
                     }
                     else
                     {

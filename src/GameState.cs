@@ -1119,7 +1119,7 @@ public class GameState
 	{
 		for(int i = 0; i < MaxObjectiveCount; ++i)
 		{
-			SaveKey saveKey = (SaveKey) (FirstObjectiveIndex + i);
+			SaveKey saveKey = (SaveKey) (FirstObjectiveIndex + (i < 23 ? 0 : GetObjectiveOffset(SaveKey.Consumables1)) + i);
 			
 			if(!GetIsObjectiveEarned(saveKey))
 				return saveKey;

@@ -2406,7 +2406,7 @@ public class GameWorld : MonoBehaviour
 						else if(stageBeingGenerated == Stage.Gully)
 						{
 							// Medium or Short
-							sectionType = RandomRange(1, 2);
+							sectionType = RandomRange(1, 3);
 						}
 					}
 					
@@ -2681,6 +2681,8 @@ public class GameWorld : MonoBehaviour
 						if(childPlatformPiece.CanHaveEagleCoin &&
 								gameState.IsGearEquipped(StoreItem.Gear.SquirrelSuit))
 						{
+							if(childPlatformPiece.AttachedPowerUp != null)
+								childPlatformPiece.AttachedPowerUp.Recycle();
 							PrefabCache powerUpCache = MegaCoinCache;
 							GameObject powerUpGameObject = powerUpCache.Spawn();
 							PowerUp powerUp = powerUpGameObject.GetComponent<PowerUp>();

@@ -96,14 +96,14 @@ public class SessionStats
 	private int NumberOfSoAsBeforeRun;
 	private int NumberOfSoAsAfterRun;
 	/// <summary>
-	/// Count read at OnRunEnd minus count read at OnRunStart. For example, 3 before and 1 after
-	/// gives -2.
+	/// Count read at OnRunStart minus count read at OnRunEnd. For example, 3 before and 1 after
+	/// gives 2.
 	/// </summary>
 	public int NumberOfSoAsUsed
 	{
 		get
 		{
-			return (NumberOfSoAsAfterRun - NumberOfSoAsBeforeRun);
+			return (NumberOfSoAsBeforeRun - NumberOfSoAsAfterRun);
 		}
 	}
 	
@@ -113,7 +113,7 @@ public class SessionStats
 	{
 		get
 		{
-			return (NumberOfHatchetsAfterRun - NumberOfHatchetsBeforeRun);
+			return (NumberOfHatchetsBeforeRun - NumberOfHatchetsAfterRun);
 		}
 	}
 	
@@ -123,7 +123,7 @@ public class SessionStats
 	{
 		get
 		{
-			return (NumberOfHerculesAfterRun - NumberOfHerculesBeforeRun);
+			return (NumberOfHerculesBeforeRun - NumberOfHerculesAfterRun);
 		}
 	}
 	
@@ -133,7 +133,7 @@ public class SessionStats
 	{
 		get
 		{
-			return (NumberOfChoppersAfterRun - NumberOfChoppersBeforeRun);
+			return (NumberOfChoppersBeforeRun - NumberOfChoppersAfterRun);
 		}
 	}
 	
@@ -143,7 +143,7 @@ public class SessionStats
 	{
 		get
 		{
-			return (NumberOfSuperChoppersAfterRun - NumberOfSuperChoppersBeforeRun);
+			return (NumberOfSuperChoppersBeforeRun - NumberOfSuperChoppersAfterRun);
 		}
 	}
 	
@@ -458,7 +458,7 @@ public class SessionStats
 		TimeSpentInCoinStore = Time.realtimeSinceStartup - CoinStoreEnterTime;
 		
 		Dictionary<string, string> CustomEventExample = new Dictionary<string, string>();
-		CustomEventExample.Add("Path to Store", GameFlow);
+		CustomEventExample.Add("Path to Store", MoreCoinsScreenFlow);
 		CustomEventExample.Add("Time in Store", TimeSpentInCoinStore.ToString());
 		CustomEventExample.Add("Player Level", GameState.Instance.CurrentLevel.ToString());
 		// Purchases made during this visit. For example, 7 total now and 5 at entry gives 2.
