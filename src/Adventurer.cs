@@ -995,8 +995,8 @@ public class Adventurer : MonoBehaviour
             }
             for (int i = 0; i < boostParticleSystems.Length; i++)
             {
-                // The boost particles fade by alpha, turning red as they go.
-                boostParticleSystems[i].startColor = new Color(1, 0, 0, 1 - fadeRatio);
+                // The boost particles fade out by alpha.
+                boostParticleSystems[i].startColor = new Color(1, 1, 1, 1 - fadeRatio);
             }
         }
     }

@@ -77,6 +77,7 @@ public class PrefabCache : MonoBehaviour
 	
 	public void Recycle(GameObject obj)
 	{
+		obj.transform.parent = CacheTransform;
 		queue.Enqueue(obj);
 		obj.SetActiveRecursively(false);
 	}
