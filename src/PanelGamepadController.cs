@@ -113,7 +113,7 @@ public class PanelGamepadController : MonoBehaviour
 	{
 		_currGroupIndex = initialGroupIndex;
 		
-		if(inputClaimType == InputClaimType.OnMove)
+		if(inputClaimType != InputClaimType.OnEnable)
 			allowInput = false;
 	}
 	
@@ -138,7 +138,7 @@ public class PanelGamepadController : MonoBehaviour
 	/// Keeps inputStack ordered by priority, lowest first, so the last entry is the only controller
 	/// with allowInput set and listeners attached. A claim of equal or higher priority than the top
 	/// displaces it; for example, a Medium claim over a Low top disables the Low one and goes on
-	/// top.
+	/// top. A lower claim waits below it with input off.
 	/// </summary>
 	public void ClaimInput()
 	{
@@ -149,6 +149,7 @@ public class PanelGamepadController : MonoBehaviour
 			//new prioritized inputs can overlap existing input claims
 			if(claimer.inputPriority > inputPriority)
 			{
+				allowInput = false;
 				for(int i = inputStack.Count - 1; i >= 0; i--)
 				{
 					if(inputStack[i].inputPriority <= inputPriority)
@@ -174,19 +175,19 @@ public class PanelGamepadController : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Removes every copy, since a controller that claims twice appears twice in the stack. Control
-	/// passes to the new top by re-enabling it and re-subscribing its listeners. This runs even
-	/// when this controller was not the top, and re-adding then attaches the top's handlers a
-	/// second time.
+	/// Removes every copy, since a controller that claims twice appears twice in the stack. When
+	/// this controller was the top, control passes to the new top by re-enabling it and
+	/// re-subscribing its listeners; a lower entry leaves the top as it is.
 	/// </summary>
 	public void DeclaimInput()
 	{
+		bool wasTop = inputStack.Count > 0 && inputStack[inputStack.Count - 1] == this;
 		while(inputStack.IndexOf(this) != -1)
 		{
 			inputStack.Remove(this);
 		}
 		
-		if(inputStack.Count > 0)
+		if(wasTop && inputStack.Count > 0)
 		{
 			PanelGamepadController curInput = inputStack[inputStack.Count - 1];
 			curInput.allowInput = true;
@@ -228,8 +229,8 @@ public class PanelGamepadController : MonoBehaviour
 #endregion
 	
 	/// <summary>
-	/// For OnEnable types the claim happens before the position is cached. OnMove types start with
-	/// allowInput false (see Awake) and claim on their first movement instead.
+	/// For OnEnable types the claim happens before the position is cached. The other types start
+	/// with allowInput false (see Awake) and claim on their first movement instead.
 	/// </summary>
 	protected virtual void OnEnable()
 	{
@@ -294,18 +295,15 @@ public class PanelGamepadController : MonoBehaviour
 		_currGroupIndex = initialGroupIndex;
 		
 		// DeclaimInput runs only while this controller holds control. A lower-priority entry still
-		// waiting in the stack is removed below, but only for OnEnable types.
+		// waiting in the stack is removed below.
 		if(allowInput)
 		{			
 			DeclaimInput();
 		}
 		
-		if(inputClaimType == InputClaimType.OnEnable)
+		while(inputStack.IndexOf(this) != -1)
 		{
-			while(inputStack.IndexOf(this) != -1)
-			{
-				inputStack.Remove(this);
-			}
+			inputStack.Remove(this);
 		}
 		
 		delayedPositionCached = false;
@@ -652,7 +650,8 @@ public class PanelGamepadController : MonoBehaviour
 	{
 		int pIndex = buttonGroups.IndexOf(pbGroup);
 		// The selection moves off the group before it is removed, so _currGroupIndex still points
-		// inside the list. Group 0 steps forward, while any other group steps back.
+		// inside the list. Group 0 steps forward, while any other group steps back. Removing a
+		// group before the current one shifts the current one down by one.
 		if(pIndex == _currGroupIndex && _selectedButton != null)
 		{
 			if(pIndex == 0)
@@ -665,7 +664,8 @@ public class PanelGamepadController : MonoBehaviour
 			}
 		}
 		
-		buttonGroups.Remove(pbGroup);
+		if(buttonGroups.Remove(pbGroup) && pIndex < _currGroupIndex)
+			_currGroupIndex--;
 	}	
 	
 	protected virtual void MoveDragButton(PanelButton pButton, float amount)

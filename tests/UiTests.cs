@@ -192,6 +192,30 @@ public class UiTests
 		TestGame.NoExceptions();
 	}
 
+	[Fact]
+	public void GamepadSelectionStepsOnFromACoinStoreItemThatLeavesTheList()
+	{
+		PlayerConsole console = TestGame.ToMainMenu();
+		console.Execute("pad connect");
+		console.Execute("tap OnStorePressed");
+		console.Execute("tap OnMoreCoinsPressed");
+		console.Execute("wait 0.5");
+		MoreCoinsPanelGamepadController coinStore = UIPanelManager.instance.CurrentPanel.GetComponent<MoreCoinsPanelGamepadController>();
+
+		// A on the first item, the coin cloner: once paid it leaves the list and the selection
+		// moves to the grub cloner; up from there is the next item.
+		CarrierBilling.PayNext(true);
+		console.Execute("key JoystickButton0");
+		console.Execute("wait 0.5");
+		Assert.True(GameState.Instance.CoinCounterfeit);
+		console.Execute("tap NotificationOkButton");
+		Assert.Equal(MoreCoinsItem.PurchaseType.Cloner1, ((MoreCoinsPanelGamepadController.MoreCoinsPanelButton)coinStore.selectedButton).moreCoinsItem.Type);
+		console.Execute("key UpArrow");
+		console.Execute("wait 0.5");
+		Assert.Equal(MoreCoinsItem.PurchaseType.CoinPack5, ((MoreCoinsPanelGamepadController.MoreCoinsPanelButton)coinStore.selectedButton).moreCoinsItem.Type);
+		TestGame.NoExceptions();
+	}
+
 	static bool IsStoreItem(StorePanelGamepadController store, GameState.SaveKey key)
 	{
 		StorePanelGamepadController.StorePanelButton button = store.selectedButton as StorePanelGamepadController.StorePanelButton;
