@@ -80,5 +80,7 @@ public class PopupQueue : MonoBehaviour
 	public static void clearQueue()
 	{
 		popupQueue.Clear();
+		PopupRemoved -= onPopupRemoved;
+		_showingPopup = false;
 	}
 }

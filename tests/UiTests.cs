@@ -71,6 +71,26 @@ public class UiTests
 	}
 
 	[Fact]
+	public void PopupsAskedForInARunStartedOverAnOpenPopupEachShowInTurn()
+	{
+		PlayerConsole console = TestGame.ToMainMenu();
+		console.Execute("tap OnPlayPressed");
+		console.Execute("tap CloseRewardsButton");
+		// The run starts with the service popup open, which empties the queue.
+		console.Execute("tap OnServicePressed");
+		console.Execute("tap OnPlayPressed");
+		GameState.Instance.DisplayInGameNotification(GameState.GameNotification.GearNote);
+		GameState.Instance.DisplayInGameNotification(GameState.GameNotification.SupplyDropNote);
+		GameState.Instance.DisplayInGameNotification(GameState.GameNotification.IAPErrorNote);
+
+		console.Execute("tap NotificationOkButton");
+		Assert.Equal("Supply Drops", Text("NotificationHeader"));
+		console.Execute("tap NotificationOkButton");
+		Assert.Equal("Store Unavailable", Text("NotificationHeader"));
+		TestGame.NoExceptions();
+	}
+
+	[Fact]
 	public void LocalizedTextsShowTheTableAndAreSetAgainWhenTheLanguageChanges()
 	{
 		PlayerConsole console = TestGame.ToMainMenu();
