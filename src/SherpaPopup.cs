@@ -60,7 +60,7 @@ public class SherpaPopup : MonoBehaviour
         if (!Sherpa) {
             return;
         }
-        Material defaultSherpaMaterial = Sherpa.GetComponent<Renderer>().material;
+        Material defaultSherpaMaterial = SherpaBackground.GetComponent<Renderer>().material;
         SherpaBackground.GetComponent<Renderer>().material = this.SherpaWhiteMat;
         float initialScale = 0.2f;
         this.Sherpa.transform.localScale = new Vector3(initialScale, initialScale, initialScale);

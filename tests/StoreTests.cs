@@ -176,6 +176,7 @@ public class StoreTests
 	public void SherpaSellsALevelForGrubsAndShowsAHint()
 	{
 		PlayerConsole console = ToStore(0, 2);
+		Material background = Store.SherpaScript.SherpaBackground.GetComponent<Renderer>().material;
 		console.Execute("tap BuySherpa");
 		Assert.Equal(2, GameState.Instance.CurrentLevel);
 		Assert.Equal(1, GameState.Instance.GrubCount);
@@ -184,6 +185,8 @@ public class StoreTests
 		Assert.DoesNotContain("Sherpa.Hint", Store.SherpaScript.FactText.Text);
 		console.Execute("wait 1");
 		Assert.Equal("2", Store.SherpaScript.LevelText.Text);
+		// The background flashes white and gets its own material back.
+		Assert.Same(background, Store.SherpaScript.SherpaBackground.GetComponent<Renderer>().material);
 		console.Execute("tap OnCancelSherpaPopupPressed");
 		Assert.NotEqual(Shown, Store.SherpaPopup.localPosition);
 		TestGame.NoExceptions();
