@@ -233,8 +233,8 @@ public class StorePanel : MonoBehaviour
 		}
 		else
 		{
-			// The popup names the previous LastGearSelected, because the full-slot branch doesn't
-			// update LastGearSelected to the new gear.
+			// The popup names the gear just selected: the item set NameOfLastGearSelected and
+			// FireEventGearSelected set LastGearSelected before this runs.
 			GearEquipText.Text = Localization.instance.Get("LevelSelectPanel.EquipText").Replace("%N", StoreItem.NameOfLastGearSelected);
 			
 			// Set our gear slot objects appropriately:
@@ -428,8 +428,8 @@ public class StorePanel : MonoBehaviour
 		
 		for (int i = 0; i < _tabs.Count; i++)
 		{
-			// The old tab shrinks back to 1 and the new one grows to 2; _currentTab is never
-			// assigned here, and OnEnable resets it to -1.
+			// The old tab shrinks back to 1 and the new one grows to 2; OnEnable resets _currentTab
+			// to -1.
 			if (i == _currentTab)
 			{ // make popped
 				TweenConfig cfg = new TweenConfig().scale(new Vector3(1f, 1f, 1f), false);
@@ -441,6 +441,7 @@ public class StorePanel : MonoBehaviour
 				Go.to(_tabs[i].transform, 0.125f, cfg);
 			}
 		}
+		_currentTab = newTab;
 	}
 
 	private void RemoveAllWallpapers()
