@@ -66,8 +66,9 @@ public class GameOverPanel : MonoBehaviour
 		}
 		
 		bSndGoodJob = false;
-		// A new AudioSource is added each time the panel is enabled.
-		VoRecapSource = gameObject.AddComponent<AudioSource>();
+		// The AudioSource is added the first time the panel is enabled.
+		if (VoRecapSource == null)
+			VoRecapSource = gameObject.AddComponent<AudioSource>();
 		
 		long currentScore = gameState.CurrentScore;
 		if (currentScore > gameState.HighestScore)

@@ -35,6 +35,10 @@ public class LevelSelectPanel : MonoBehaviour
 	{
 		OnCancelServicePopupPressed();
 
+		// Taken off first, so each enable leaves one handler on each button.
+		greenGiftBagBtn.RemoveInputDelegate(GreenGift);
+		overflowGiftBagBtn.RemoveInputDelegate(OverflowGift);
+		localTyrantGiftBagBtn.RemoveInputDelegate(LocalTyrantGift);
 		greenGiftBagBtn.AddInputDelegate(GreenGift);
 		overflowGiftBagBtn.AddInputDelegate(OverflowGift);
 		localTyrantGiftBagBtn.AddInputDelegate(LocalTyrantGift);

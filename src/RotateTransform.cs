@@ -29,6 +29,7 @@ public class RotateTransform : MonoBehaviour
 	// Use this for initialization
 	void Start () 
 	{
+		currentTime = Time.realtimeSinceStartup;
 		if (axis == RotationAxis.X)
 		{
 			rotationVector = new Vector3(1,0,0);

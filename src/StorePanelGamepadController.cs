@@ -79,7 +79,7 @@ public class StorePanelGamepadController : PanelGamepadController
 					}
 				}
 			}
-			else if (buttons.Count > 1 && storeItem.isOwned)
+			else if (storeItem.isOwned && buttons[0].highlightObject != storeItem.LongBuyBar.gameObject)
 			{
 				// if the gear item is changes from unowned to owned by the PurchaseComplete event,
 				// we may need to update the buttons so that the gear equip button replaces the currency purchase buttons
