@@ -71,6 +71,26 @@ public class UiTests
 	}
 
 	[Fact]
+	public void PopupsAskedForInARunStartedOverAnOpenPopupEachShowInTurn()
+	{
+		PlayerConsole console = TestGame.ToMainMenu();
+		console.Execute("tap OnPlayPressed");
+		console.Execute("tap CloseRewardsButton");
+		// The run starts with the service popup open, which empties the queue.
+		console.Execute("tap OnServicePressed");
+		console.Execute("tap OnPlayPressed");
+		GameState.Instance.DisplayInGameNotification(GameState.GameNotification.GearNote);
+		GameState.Instance.DisplayInGameNotification(GameState.GameNotification.SupplyDropNote);
+		GameState.Instance.DisplayInGameNotification(GameState.GameNotification.IAPErrorNote);
+
+		console.Execute("tap NotificationOkButton");
+		Assert.Equal("Supply Drops", Text("NotificationHeader"));
+		console.Execute("tap NotificationOkButton");
+		Assert.Equal("Store Unavailable", Text("NotificationHeader"));
+		TestGame.NoExceptions();
+	}
+
+	[Fact]
 	public void LocalizedTextsShowTheTableAndAreSetAgainWhenTheLanguageChanges()
 	{
 		PlayerConsole console = TestGame.ToMainMenu();
@@ -189,6 +209,30 @@ public class UiTests
 		console.Execute("wait 0.5");
 		Assert.Contains("Pay " + EnumPay.Coins10000 + " RecvAndroidMessage", CarrierBilling.Calls);
 		Assert.Equal(500, GameState.Instance.Coins);
+		TestGame.NoExceptions();
+	}
+
+	[Fact]
+	public void GamepadSelectionStepsOnFromACoinStoreItemThatLeavesTheList()
+	{
+		PlayerConsole console = TestGame.ToMainMenu();
+		console.Execute("pad connect");
+		console.Execute("tap OnStorePressed");
+		console.Execute("tap OnMoreCoinsPressed");
+		console.Execute("wait 0.5");
+		MoreCoinsPanelGamepadController coinStore = UIPanelManager.instance.CurrentPanel.GetComponent<MoreCoinsPanelGamepadController>();
+
+		// A on the first item, the coin cloner: once paid it leaves the list and the selection
+		// moves to the grub cloner; up from there is the next item.
+		CarrierBilling.PayNext(true);
+		console.Execute("key JoystickButton0");
+		console.Execute("wait 0.5");
+		Assert.True(GameState.Instance.CoinCounterfeit);
+		console.Execute("tap NotificationOkButton");
+		Assert.Equal(MoreCoinsItem.PurchaseType.Cloner1, ((MoreCoinsPanelGamepadController.MoreCoinsPanelButton)coinStore.selectedButton).moreCoinsItem.Type);
+		console.Execute("key UpArrow");
+		console.Execute("wait 0.5");
+		Assert.Equal(MoreCoinsItem.PurchaseType.CoinPack5, ((MoreCoinsPanelGamepadController.MoreCoinsPanelButton)coinStore.selectedButton).moreCoinsItem.Type);
 		TestGame.NoExceptions();
 	}
 
