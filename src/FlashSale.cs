@@ -626,9 +626,9 @@ public class FlashSale : MonoBehaviour {
 
 	private DateTime determineEndTime ()
     {
-        // Built from today's date and the slot hour plus the length, for example 16 + 6 = 22:00.
-        // The hour has to stay below 24.
-        return	new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, _startTime.Hour + (int)saleLength, 0, 0);
+        // Built from the start's date and the slot hour plus the length, for example 16 + 6 = 22:00;
+        // a slot from 18:00 ends on the next day.
+        return	_startTime.Date.AddHours(_startTime.Hour + (int)saleLength);
     }
 	
 	private bool itemIsAllowed(StoreItem _item) {

@@ -135,18 +135,18 @@ public class OfferTests
 		TestGame.NoExceptions();
 	}
 
-	/// <summary>
-	/// A start time for a running sale saved an hour ago (within the day, its end hour under 24).
-	/// </summary>
+	/// <summary>A start time for a running sale saved an hour ago.</summary>
 	static DateTime RunningSaleStart()
 	{
-		DateTime now = DateTime.Now;
-		DateTime start = now.AddHours(-1);
-		if (start.Date != now.Date)
-			start = now.Date;
-		if (start.Hour > 17)
-			start = now.Date.AddHours(18).AddSeconds(-1);
-		return start;
+		return DateTime.Now.AddHours(-1);
+	}
+
+	// Both daily sale windows start the given hours after this hour (today): 0 opens them now, 2
+	// keeps them shut.
+	static void MoveSaleWindows(int hours)
+	{
+		for (int i = 0; i < FlashSaleManager.DailySaleStartTimes.Length; i++)
+			FlashSaleManager.DailySaleStartTimes[i] = DateTime.Now.Date.AddHours((DateTime.Now.Hour + hours) % 24);
 	}
 
 	// Saves a running sale of the coin counter at 25% off (or, given a pack's product id, of that
@@ -189,13 +189,9 @@ public class OfferTests
 		console.Execute("wait 0.1");
 		string header = Find<SpriteText>("storeItemHeaderText").Text;
 		Assert.StartsWith("Sale ends in ", header);
-		// The countdown runs to today's start hour + 6, at the latest 23:00 for a start at 17:xx
-		// (the game's own sales end by 22:00); from 23:00 it would count below zero.
-		if (DateTime.Now.Hour < 23)
-		{
-			TimeSpan left = TimeSpan.Parse(header.Substring("Sale ends in ".Length));
-			Assert.InRange(left, TimeSpan.Zero, TimeSpan.FromHours(6));
-		}
+		// The countdown runs to the start hour + 6.
+		TimeSpan left = TimeSpan.Parse(header.Substring("Sale ends in ".Length));
+		Assert.InRange(left, TimeSpan.Zero, TimeSpan.FromHours(6));
 
 		console.Execute("tap FlashSaleBuyButton");
 		Assert.Equal(5000 - 1875, GameState.Instance.Coins);
@@ -238,15 +234,9 @@ public class OfferTests
 	{
 		DateTime now = DateTime.Now;
 		DateTime start = DateTime.Parse(now.AddHours(-6).AddSeconds(8).ToString());
-		// A sale lasts 6 hours and its end is built from today's date and the start hour + 6, so
-		// the start has to be before 18:00: a sale ending soon can be made from 6:00 only (the
-		// game's own sales start at 10:00 and 16:00).
-		if (start.Hour > 17)
-			return;
 		PlayerConsole console = RestartWithSavedSale(start);
-		// Both windows move two hours on: no new sale takes the expired one's place.
-		for (int i = 0; i < FlashSaleManager.DailySaleStartTimes.Length; i++)
-			FlashSaleManager.DailySaleStartTimes[i] = now.Date.AddHours((now.Hour + 2) % 24);
+		// No new sale takes the expired one's place.
+		MoveSaleWindows(2);
 		console.Execute("tap OnPlayPressed");
 		console.Execute("tap FlashSaleYes");
 		FlashSale sale = Find<FlashSaleManager>("FlashSaleManager").currentSale;
@@ -264,6 +254,18 @@ public class OfferTests
 		Assert.NotEqual("FlashSaleHeader", storeList.GetItem(0).name);
 		Assert.Null(GameObject.Find("FlashSaleItem"));
 		Assert.Null(GameObject.Find("FlashSaleHeader"));
+		TestGame.NoExceptions();
+	}
+
+	// A sale from a slot at 18:00 or later ends on the next day: one saved from 23:00 yesterday
+	// runs until 05:00 (no window is open to start another).
+	[Fact]
+	public void SaleFromALateSlotRunsIntoTheNextDay()
+	{
+		PlayerConsole console = RestartWithSavedSale(DateTime.Now.Date.AddHours(-1));
+		MoveSaleWindows(2);
+		console.Execute("tap OnPlayPressed");
+		Assert.Equal(DateTime.Now.Hour < 5, Find<FlashSaleManager>("FlashSaleManager").currentSale.started);
 		TestGame.NoExceptions();
 	}
 
@@ -380,25 +382,19 @@ public class OfferTests
 		GameState.Instance.WriteSaveDataToMemCard();
 
 		PlayerConsole console = TestGame.ToMainMenu(dir);
-		// Outside 10:00-22:00 the test moves the day's windows to the hour now (a window has to
-		// end by midnight, so from 23:00 there is none).
+		// Outside 10:00-22:00 the test opens the day's windows at this hour.
 		if (!FlashSaleManager.currentTimeHasSale())
-			for (int i = 0; i < FlashSaleManager.DailySaleStartTimes.Length; i++)
-				FlashSaleManager.DailySaleStartTimes[i] = now.Date.AddHours(Math.Min(now.Hour, 17));
-		bool window = FlashSaleManager.currentTimeHasSale();
+			MoveSaleWindows(0);
 		console.Execute("tap OnPlayPressed");
 
 		FlashSaleManager manager = Find<FlashSaleManager>("FlashSaleManager");
 		FlashSale sale = manager.currentSale;
-		Assert.Equal(window, sale.started);
-		if (window)
-		{
-			UIScrollList list = sale.IAPSale ? manager.IAPScrollList : manager.StoreScrollList;
-			Assert.Equal("FlashSaleHeader", list.GetItem(0).name);
-			Assert.Equal("FlashSaleItem", list.GetItem(1).name);
-			Assert.Equal(FlashSaleManager.getCurrentSaleStartTime().ToString(), GameState.Instance.FSStartTime);
-			Assert.NotNull(GameObject.Find("FlashSalePopup"));
-		}
+		Assert.True(sale.started);
+		UIScrollList list = sale.IAPSale ? manager.IAPScrollList : manager.StoreScrollList;
+		Assert.Equal("FlashSaleHeader", list.GetItem(0).name);
+		Assert.Equal("FlashSaleItem", list.GetItem(1).name);
+		Assert.Equal(FlashSaleManager.getCurrentSaleStartTime().ToString(), GameState.Instance.FSStartTime);
+		Assert.NotNull(GameObject.Find("FlashSalePopup"));
 		TestGame.NoExceptions();
 	}
 }
