@@ -532,7 +532,7 @@ public class FlashSale : MonoBehaviour {
 	/// Also sets _usePremium and _shouldBeOutOfReach, which determinePercentOff then reads.
 	/// </summary>
 	public StoreItem determineSaleItem(UIScrollList StoreScrollList) {
-		int	currentCoins		= GameState.Instance.CurrentCoins;
+		long	currentCoins		= GameState.Instance.Coins;
 		int	currentPremium		= GameState.Instance.GrubCount;
 
 		List<StoreItem>	affordableWithCoins 	= new List<StoreItem>();
@@ -605,17 +605,19 @@ public class FlashSale : MonoBehaviour {
 			List<float> percentDecreasesThatCanBeout	= new List<float>();
 			for(int i = 0; i < PercentDecreaseOptions.Length; i++) {
 				if(!_usePremium) {
-					if(saleItem.Cost-(PercentDecreaseOptions[i]*saleItem.Cost) > GameState.Instance.CurrentCoins) {
+					if(saleItem.Cost-(PercentDecreaseOptions[i]*saleItem.Cost) > GameState.Instance.Coins) {
 						percentDecreasesThatCanBeout.Add(PercentDecreaseOptions[i]);
 					}
 				}
-				else if(Mathf.Floor(saleItem.Cost-(PercentDecreaseOptions[i]*saleItem.GrubCost)) > GameState.Instance.GrubCount) {
+				else if(Mathf.Floor(saleItem.GrubCost-(PercentDecreaseOptions[i]*saleItem.GrubCost)) > GameState.Instance.GrubCount) {
 					percentDecreasesThatCanBeout.Add(PercentDecreaseOptions[i]);
 				}
 			}
 
-			// An empty list here makes getRandItem index -1 and throw.
-			return getRandItem(percentDecreasesThatCanBeout);
+			// When the item is within reach at every percent, any percent is taken, as without the
+			// roll.
+			if(percentDecreasesThatCanBeout.Count > 0)
+				return getRandItem(percentDecreasesThatCanBeout);
 		}
 		return	getRandItem(PercentDecreaseOptions);
 	}
@@ -712,7 +714,7 @@ public class FlashSale : MonoBehaviour {
 	public int	saleItemOldCost {
 		get {
 			if(!_IAPSale) {
-				return	saleItem.Cost;
+				return	_usePremium ? saleItem.GrubCost : saleItem.Cost;
 			}
 			else {
 				return IAPSaleItem.Amount;
@@ -723,7 +725,7 @@ public class FlashSale : MonoBehaviour {
 	public int	saleItemCost {
 		get {
 			if(!_IAPSale)
-				return	Mathf.CeilToInt(saleItem.Cost-(saleItem.Cost*percentOff));
+				return	Mathf.CeilToInt(saleItemOldCost-(saleItemOldCost*percentOff));
 
 			// The discount is rounded up and then subtracted, so packs round the other way from
 			// items: 15% of 333 is 49.95, giving 333 - 50 = 283.

@@ -269,6 +269,39 @@ public class OfferTests
 		TestGame.NoExceptions();
 	}
 
+	// The sale a player with these coins and grubs (who has played) gets on entering the level
+	// select in an open window: a store item's, its out-of-reach roll won.
+	static FlashSale NewStoreSale(long coins, int grubs)
+	{
+		PlayerConsole console = TestGame.ToMainMenu();
+		GameState.Instance.TotalCoins = 100;
+		GameState.Instance.Coins = coins;
+		GameState.Instance.GrubCount = grubs;
+		FlashSaleManager manager = Find<FlashSaleManager>("FlashSaleManager");
+		manager.chanceOfIAPSale = 0;
+		manager.currentSale.chanceOfJustOutOfReach = 100;
+		MoveSaleWindows(0);
+		console.Execute("tap OnPlayPressed");
+		return manager.currentSale;
+	}
+
+	[Fact]
+	public void SaleInGrubsIsPricedInGrubsAndKeptOutOfReach()
+	{
+		// Every coin price is in reach, so the sale is in grubs; 17 grubs leave only the 20-grub
+		// characters out of reach, and only at 10% off (18 grubs).
+		FlashSale sale = NewStoreSale(1000000, 17);
+		Assert.True(sale.usesPremium);
+		Assert.Equal(10f, sale.percentChanged);
+		Assert.Equal(18, sale.saleItemCost);
+		Assert.Contains("18 grubs", Find<FlashSalePopup>("FlashSalePopup").bodyText.Text);
+		TestGame.NoExceptions();
+
+		// With grubs for every item at every percent, the sale starts all the same.
+		Assert.True(NewStoreSale(1000000, 1000).started);
+		TestGame.NoExceptions();
+	}
+
 	static bool Shown(string popup)
 	{
 		return GameObject.Find(popup).transform.localPosition == new Vector3(0, 7, -12);
