@@ -792,12 +792,10 @@ public class FlashSale : MonoBehaviour {
 	}
 	
 	private T getRandItem<T>(List<T> list) {
-		// (Count-1) * value never reaches Count-1 unless value is exactly 1, so the last element
-		// is almost never picked and a single-item list always gives index 0.
-		return	list[(int)((list.Count-1) * UnityEngine.Random.value)];
+		return	list[UnityEngine.Random.Range(0, list.Count)];
 	}
 
 	private T getRandItem<T>(T[] array) {
-		return	array[(int)((array.Length-1) * UnityEngine.Random.value)];
+		return	array[UnityEngine.Random.Range(0, array.Length)];
 	}
 }
