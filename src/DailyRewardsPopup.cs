@@ -245,6 +245,8 @@ public class DailyRewardsPopup : MonoBehaviour
     void UpdateReCheckInButton()
     {
         reCheckinGameObject.SetActive(false);
+        // Off too while no slot is today's (streak -1), so no earlier day's button is left to claim.
+        rewardButtonGameObject.SetActive(false);
         GameState.IsPopupLongin = false;
 
         for (int i = 0; i < 7; i++)

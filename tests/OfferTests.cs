@@ -345,6 +345,27 @@ public class OfferTests
 		TestGame.NoExceptions();
 	}
 
+	// Today's reward (day 3) left unclaimed, and the week over by the next visit: no slot is
+	// today's, so the claim button goes.
+	[Fact]
+	public void UnclaimedRewardsButtonGoesWhenTheWeekIsOver()
+	{
+		PlayerConsole console = TestGame.ToMainMenu();
+		console.Execute("tap OnPlayPressed");
+		console.Execute("tap ClaimRewardButton");
+		console.Execute("tap CloseRewardsButton");
+		foreach (int days in new[] { 3, 8 })
+		{
+			GameState.Instance.FirstCheckinTime = DateTime.Now.AddDays(-days).ToString();
+			console.Execute("tap OnGearPressed");
+			console.Execute("tap OnBackPressed");
+		}
+		Assert.True(Shown("DailyRewardsPopup"));
+		Assert.Null(GameObject.Find("ClaimRewardButton"));
+		console.Execute("tap ClaimRewardButton");
+		TestGame.NoExceptions();
+	}
+
 	[Fact]
 	public void AnalyticsReportOnlyWithANetwork()
 	{
