@@ -52,7 +52,8 @@ public class RewardItem : MonoBehaviour
 			return (GameObject)Instantiate(currency.icon);
 		}
 		
-		return new GameObject();
+		// A blank icon, with the renderer UpdateItem turns on.
+		return new GameObject().AddComponent<MeshRenderer>().gameObject;
 	}
 	
 	private string getRewardName(GameObject gObject)
