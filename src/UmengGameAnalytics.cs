@@ -21,7 +21,9 @@ public class UmengGameAnalytics : MonoBehaviour
 	{
 		get
 		{
-			if(_instance == null)
+			// Compared as a plain reference: the engine counts a component made with new as
+			// null, which would build a new instance and start the SDK again on every call.
+			if((object)_instance == null)
 			{
 				_instance = new UmengGameAnalytics();
 			}
