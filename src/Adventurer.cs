@@ -1364,10 +1364,10 @@ public class Adventurer : MonoBehaviour
                 }
                 break;
             case "Slide":
-				PlatformPiece platformPieceS = GetPlatformPiece(otherCollider);
-				bool isDestructable = platformPieceS != null && 
-					((platformPieceS.IsTreeObstacle && GameState.Instance.HatchetCount > 0 && !GameState.Instance.ZenModeActive && !GameState.Instance.IsTutorialActive)
-				 	|| (platformPieceS.IsRockArchObstacle && GameState.Instance.HerculesCount > 0 && !GameState.Instance.ZenModeActive && !GameState.Instance.IsTutorialActive));
+				PlatformPiece slidePlatformPiece = GetPlatformPiece(otherCollider);
+				bool isDestructable = slidePlatformPiece != null && 
+					((slidePlatformPiece.IsTreeObstacle && GameState.Instance.HatchetCount > 0 && !GameState.Instance.ZenModeActive && !GameState.Instance.IsTutorialActive)
+				 	|| (slidePlatformPiece.IsRockArchObstacle && GameState.Instance.HerculesCount > 0 && !GameState.Instance.ZenModeActive && !GameState.Instance.IsTutorialActive));
                 if (!isAutorunEnabled && !isInMiningCart)
                 {
 					// If the obstacle ahead can be broken, the slide box is skipped unless the
@@ -1483,23 +1483,23 @@ public class Adventurer : MonoBehaviour
                 break;
             case "BaseStart":
                 isInForcedFlipTrigger = true;
-                Vector3 mAcceleration = Input.acceleration;
+                Vector3 neutralAcceleration = Input.acceleration;
                 if (InputManager.isMogaControllerConnected)
                 {
-                    mAcceleration.x = InputManager.MogaLeftNubAxisX;
-                    mAcceleration.y = InputManager.MogaLeftNubAxisY;
+                    neutralAcceleration.x = InputManager.MogaLeftNubAxisX;
+                    neutralAcceleration.y = InputManager.MogaLeftNubAxisY;
                 }
                 else
                 {
-                    mAcceleration.x = Input.acceleration.x;
-                    mAcceleration.y = Input.acceleration.y;
+                    neutralAcceleration.x = Input.acceleration.x;
+                    neutralAcceleration.y = Input.acceleration.y;
                 }
                 // The tilt at the moment of entry becomes the neutral pose. The inverse rotation
                 // maps that reading back onto -z, which is the reading of a device lying flat, so
                 // later readings are measured relative to how the player was holding it.
-                Quaternion quaternion = Quaternion.FromToRotation(new Vector3(0, 0, -1), mAcceleration);
-                Matrix4x4 matrix4x4 = Matrix4x4.TRS(Vector3.zero, quaternion, new Vector3(1, 1, 1));
-                calibrationMatrix = matrix4x4.inverse;
+                Quaternion neutralRotation = Quaternion.FromToRotation(new Vector3(0, 0, -1), neutralAcceleration);
+                Matrix4x4 neutralMatrix = Matrix4x4.TRS(Vector3.zero, neutralRotation, new Vector3(1, 1, 1));
+                calibrationMatrix = neutralMatrix.inverse;
                 if (GameState.Instance.IsGearEquipped(StoreItem.Gear.SquirrelSuit))
                 {
                     AudioMgr.Instance.PlayAtVolume(SndSfxEagle, 1);
@@ -1587,8 +1587,8 @@ public class Adventurer : MonoBehaviour
                 // which a left or right swipe is latched.
                 isInsideTurnTrigger = true;
                 lastSwipeDirection = InputManager.SwipeDirection.None;
-				PlatformPiece platformPiece2 = GetPlatformPiece(otherCollider);
-                FireEventEnterTurnTrigger(platformPiece2);
+				PlatformPiece turnPlatformPiece = GetPlatformPiece(otherCollider);
+                FireEventEnterTurnTrigger(turnPlatformPiece);
                 break;
         }
     }
