@@ -1032,8 +1032,7 @@ public class Adventurer : MonoBehaviour
 
                 // Base jumps compare tilt against the neutral pose captured at BaseStart, not
                 // against a flat device.
-                Vector3 newAcceleration = calibrationMatrix.MultiplyVector(acceleration);
-                acceleration = newAcceleration;
+                acceleration = calibrationMatrix.MultiplyVector(acceleration);
                 if (InputManager.isMogaControllerConnected)
                 {
                     acceleration.x = InputManager.MogaLeftNubAxisX;
