@@ -1327,7 +1327,7 @@ public class Adventurer : MonoBehaviour
 						FireEventPlatformBroken(platformPiece);
 						FireEventUtilityUpdated(StoreItem.Utility.Hercules);
 						GameState.Instance.TotalHerculesUsed++;
-						float objectiveCompletion =  (float)GameState.Instance.TotalHerculesUsed / 5f;
+						float objectiveCompletion =  GameState.Instance.TotalHerculesUsed / 5f;
 						if (objectiveCompletion > 1f)
 						{
 							objectiveCompletion = 1f;
