@@ -898,9 +898,9 @@ public class Adventurer : MonoBehaviour
 
     void SetParachuteTextures()
     {
-        // The flag value minus 84 must be a valid index into ParachuteTextures, or the lookup
-        // throws.
-        int flagType = (int)GameState.Instance.CurrentFlag - 84;
+        // The flag value minus FlagDefault must be a valid index into ParachuteTextures, or the
+        // lookup throws.
+        int flagType = (int)GameState.Instance.CurrentFlag - (int)GameState.SaveKey.FlagDefault;
         ParachuteRenderer.sharedMaterials[0].SetTexture("_MainTex", ParachuteTextures[flagType]);
     }
 
