@@ -906,9 +906,8 @@ public class Adventurer : MonoBehaviour
 
     void StartJetpack()
     {
-        // This sets the jetpack slide-enter animation to 1.5× speed, reusing the value of
-        // MaxVerticalOffset.
-        adventurerAnimation[slideEnterString].speed = MaxVerticalOffset;
+        // This sets the jetpack slide-enter animation to 1.5× speed.
+        adventurerAnimation[slideEnterString].speed = 1.5f;
         adventurerMesh.JetpackParticleSystems[0].Play();
         adventurerMesh.JetpackParticleSystems[1].Play();
         jetpackAudioSource.clip = SndSfxJetpackLoop;
@@ -1142,13 +1141,12 @@ public class Adventurer : MonoBehaviour
         lowPassAccelerationDelta = Mathf.Lerp(lowPassAccelerationDelta, delta, 0.21f);
 		float clampedRatio = Mathf.Clamp(lowPassAccelerationDelta / 0.025f, -1, 1);
 		
-        // Full lean is 10 degrees. In a kayak or rib, a second angle of up to 15 degrees is added,
-        // taken from TripFrameTime.
+        // Full lean is 10 degrees. In a kayak or rib, a second angle of up to 15 degrees is added.
         float zRot = clampedRatio * 10;
         float xRot = 0;
         if (isInKayak || isInRib)
         {
-            xRot = -clampedRatio * TripFrameTime;
+            xRot = -clampedRatio * 15;
         }
         // Euler takes the x, y and z angles in that order. zRot is therefore applied about the y
         // axis and xRot about the z axis.
@@ -1517,9 +1515,8 @@ public class Adventurer : MonoBehaviour
                 FireEventMovementStateChanged(movementState);
                 accelerometerCenter = NormalAccelerometerCenter;
                 AudioMgr.Instance.PlayAtVolume(SndSfxChuteOpen, 1);
-                // The music switch waits 1.5 seconds. This delay reuses the value of
-                // MaxVerticalOffset.
-                Invoke("MusicChange", MaxVerticalOffset);
+                // The music switch waits 1.5 seconds.
+                Invoke("MusicChange", 1.5f);
                 parachuteAudioSource.Stop();
                 Transform landingPivotTransform = otherCollider.transform.FindChild("Connection1");
                 FireEventEnterBaseJumpEnd(landingPivotTransform);
@@ -2276,7 +2273,7 @@ public class Adventurer : MonoBehaviour
         }
         movementState = MovementState.MiningCart;
         FireEventMovementStateChanged(movementState);
-        cameraAnimation["CameraCrash"].speed = MaxVerticalOffset;
+        cameraAnimation["CameraCrash"].speed = 1.5f;
         cameraAnimation.Play("CameraCrash");
         adventurerAnimation.Stop();
         adventurerAnimation.Play("miningcart");
@@ -2293,7 +2290,7 @@ public class Adventurer : MonoBehaviour
     {
         isInToboggan = true;
         isAutorunEnabled = true;
-        cameraAnimation["CameraCrash"].speed = MaxVerticalOffset;
+        cameraAnimation["CameraCrash"].speed = 1.5f;
         cameraAnimation.Play("CameraCrash");
         adventurerAnimation.Stop();
         adventurerAnimation.Play("tobstand");
@@ -2334,7 +2331,7 @@ public class Adventurer : MonoBehaviour
         {
             adventurerMesh.Surfboard.SetActiveRecursively(false);
         }
-        cameraAnimation["CameraCrash"].speed = MaxVerticalOffset;
+        cameraAnimation["CameraCrash"].speed = 1.5f;
         cameraAnimation.Play("CameraCrash");
         HideItems();
     }
@@ -2351,7 +2348,7 @@ public class Adventurer : MonoBehaviour
         {
             adventurerMesh.Surfboard.SetActiveRecursively(false);
         }
-        cameraAnimation["CameraCrash"].speed = MaxVerticalOffset;
+        cameraAnimation["CameraCrash"].speed = 1.5f;
         cameraAnimation.Play("CameraCrash");
         HideItems();
     }
@@ -2567,8 +2564,8 @@ public class Adventurer : MonoBehaviour
             GameState.isSaveMePanel = false;
             // The spirit lasts 15 s. Its fade starts at 10 s (15 - 15/3), and then a crash ends
             // it.
-            Invoke("BeginSpiritFade", TripFrameTime - TripFrameTime / 3);
-            Invoke("BeginCrash", TripFrameTime);
+            Invoke("BeginSpiritFade", 15f - 15f / 3);
+            Invoke("BeginCrash", 15f);
         }
     }
 
@@ -2846,7 +2843,7 @@ public class Adventurer : MonoBehaviour
         CancelInvoke("TurnOffBoost");
         CancelInvoke("OnSlidingComplete");
         Invoke("TurnOffBoost", duration);
-        cameraAnimation["CameraCrash"].speed = MaxVerticalOffset;
+        cameraAnimation["CameraCrash"].speed = 1.5f;
         cameraAnimation.Play("CameraCrash");
         if (isParaglider)
         {
