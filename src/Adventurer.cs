@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections.Generic;
 
 public class Adventurer : MonoBehaviour 
 {
@@ -468,10 +467,6 @@ public class Adventurer : MonoBehaviour
 	/// </summary>
 	private const float LowPassFilterFactor = AccelerometerUpdateInterval / LowPassKernelWidthInSeconds;
 	   	
-   	private static Dictionary<string, int> dl;
-
-	private static Dictionary<string, int> dm;
-
     private static Adventurer instance;
 
 	private GameObject adventurerMeshPrefab;
