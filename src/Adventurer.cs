@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections.Generic;
 
 public class Adventurer : MonoBehaviour 
 {
@@ -468,10 +467,6 @@ public class Adventurer : MonoBehaviour
 	/// </summary>
 	private const float LowPassFilterFactor = AccelerometerUpdateInterval / LowPassKernelWidthInSeconds;
 	   	
-   	private static Dictionary<string, int> dl;
-
-	private static Dictionary<string, int> dm;
-
     private static Adventurer instance;
 
 	private GameObject adventurerMeshPrefab;
@@ -898,17 +893,16 @@ public class Adventurer : MonoBehaviour
 
     void SetParachuteTextures()
     {
-        // The flag value minus 84 must be a valid index into ParachuteTextures, or the lookup
-        // throws.
-        int flagType = (int)GameState.Instance.CurrentFlag - 84;
+        // The flag value minus FlagDefault must be a valid index into ParachuteTextures, or the
+        // lookup throws.
+        int flagType = (int)GameState.Instance.CurrentFlag - (int)GameState.SaveKey.FlagDefault;
         ParachuteRenderer.sharedMaterials[0].SetTexture("_MainTex", ParachuteTextures[flagType]);
     }
 
     void StartJetpack()
     {
-        // This sets the jetpack slide-enter animation to 1.5× speed, reusing the value of
-        // MaxVerticalOffset.
-        adventurerAnimation[slideEnterString].speed = MaxVerticalOffset;
+        // This sets the jetpack slide-enter animation to 1.5× speed.
+        adventurerAnimation[slideEnterString].speed = 1.5f;
         adventurerMesh.JetpackParticleSystems[0].Play();
         adventurerMesh.JetpackParticleSystems[1].Play();
         jetpackAudioSource.clip = SndSfxJetpackLoop;
@@ -1032,8 +1026,7 @@ public class Adventurer : MonoBehaviour
 
                 // Base jumps compare tilt against the neutral pose captured at BaseStart, not
                 // against a flat device.
-                Vector3 newAcceleration = calibrationMatrix.MultiplyVector(acceleration);
-                acceleration = newAcceleration;
+                acceleration = calibrationMatrix.MultiplyVector(acceleration);
                 if (InputManager.isMogaControllerConnected)
                 {
                     acceleration.x = InputManager.MogaLeftNubAxisX;
@@ -1143,13 +1136,12 @@ public class Adventurer : MonoBehaviour
         lowPassAccelerationDelta = Mathf.Lerp(lowPassAccelerationDelta, delta, 0.21f);
 		float clampedRatio = Mathf.Clamp(lowPassAccelerationDelta / 0.025f, -1, 1);
 		
-        // Full lean is 10 degrees. In a kayak or rib, a second angle of up to 15 degrees is added,
-        // taken from TripFrameTime.
+        // Full lean is 10 degrees. In a kayak or rib, a second angle of up to 15 degrees is added.
         float zRot = clampedRatio * 10;
         float xRot = 0;
         if (isInKayak || isInRib)
         {
-            xRot = -clampedRatio * TripFrameTime;
+            xRot = -clampedRatio * 15;
         }
         // Euler takes the x, y and z angles in that order. zRot is therefore applied about the y
         // axis and xRot about the z axis.
@@ -1328,7 +1320,7 @@ public class Adventurer : MonoBehaviour
 						FireEventPlatformBroken(platformPiece);
 						FireEventUtilityUpdated(StoreItem.Utility.Hercules);
 						GameState.Instance.TotalHerculesUsed++;
-						float objectiveCompletion =  (float)GameState.Instance.TotalHerculesUsed / 5f;
+						float objectiveCompletion =  GameState.Instance.TotalHerculesUsed / 5f;
 						if (objectiveCompletion > 1f)
 						{
 							objectiveCompletion = 1f;
@@ -1364,10 +1356,10 @@ public class Adventurer : MonoBehaviour
                 }
                 break;
             case "Slide":
-				PlatformPiece platformPieceS = GetPlatformPiece(otherCollider);
-				bool isDestructable = platformPieceS != null && 
-					((platformPieceS.IsTreeObstacle && GameState.Instance.HatchetCount > 0 && !GameState.Instance.ZenModeActive && !GameState.Instance.IsTutorialActive)
-				 	|| (platformPieceS.IsRockArchObstacle && GameState.Instance.HerculesCount > 0 && !GameState.Instance.ZenModeActive && !GameState.Instance.IsTutorialActive));
+				PlatformPiece slidePlatformPiece = GetPlatformPiece(otherCollider);
+				bool isDestructable = slidePlatformPiece != null && 
+					((slidePlatformPiece.IsTreeObstacle && GameState.Instance.HatchetCount > 0 && !GameState.Instance.ZenModeActive && !GameState.Instance.IsTutorialActive)
+				 	|| (slidePlatformPiece.IsRockArchObstacle && GameState.Instance.HerculesCount > 0 && !GameState.Instance.ZenModeActive && !GameState.Instance.IsTutorialActive));
                 if (!isAutorunEnabled && !isInMiningCart)
                 {
 					// If the obstacle ahead can be broken, the slide box is skipped unless the
@@ -1483,23 +1475,23 @@ public class Adventurer : MonoBehaviour
                 break;
             case "BaseStart":
                 isInForcedFlipTrigger = true;
-                Vector3 mAcceleration = Input.acceleration;
+                Vector3 neutralAcceleration = Input.acceleration;
                 if (InputManager.isMogaControllerConnected)
                 {
-                    mAcceleration.x = InputManager.MogaLeftNubAxisX;
-                    mAcceleration.y = InputManager.MogaLeftNubAxisY;
+                    neutralAcceleration.x = InputManager.MogaLeftNubAxisX;
+                    neutralAcceleration.y = InputManager.MogaLeftNubAxisY;
                 }
                 else
                 {
-                    mAcceleration.x = Input.acceleration.x;
-                    mAcceleration.y = Input.acceleration.y;
+                    neutralAcceleration.x = Input.acceleration.x;
+                    neutralAcceleration.y = Input.acceleration.y;
                 }
                 // The tilt at the moment of entry becomes the neutral pose. The inverse rotation
                 // maps that reading back onto -z, which is the reading of a device lying flat, so
                 // later readings are measured relative to how the player was holding it.
-                Quaternion quaternion = Quaternion.FromToRotation(new Vector3(0, 0, -1), mAcceleration);
-                Matrix4x4 matrix4x4 = Matrix4x4.TRS(Vector3.zero, quaternion, new Vector3(1, 1, 1));
-                calibrationMatrix = matrix4x4.inverse;
+                Quaternion neutralRotation = Quaternion.FromToRotation(new Vector3(0, 0, -1), neutralAcceleration);
+                Matrix4x4 neutralMatrix = Matrix4x4.TRS(Vector3.zero, neutralRotation, new Vector3(1, 1, 1));
+                calibrationMatrix = neutralMatrix.inverse;
                 if (GameState.Instance.IsGearEquipped(StoreItem.Gear.SquirrelSuit))
                 {
                     AudioMgr.Instance.PlayAtVolume(SndSfxEagle, 1);
@@ -1518,9 +1510,8 @@ public class Adventurer : MonoBehaviour
                 FireEventMovementStateChanged(movementState);
                 accelerometerCenter = NormalAccelerometerCenter;
                 AudioMgr.Instance.PlayAtVolume(SndSfxChuteOpen, 1);
-                // The music switch waits 1.5 seconds. This delay reuses the value of
-                // MaxVerticalOffset.
-                Invoke("MusicChange", MaxVerticalOffset);
+                // The music switch waits 1.5 seconds.
+                Invoke("MusicChange", 1.5f);
                 parachuteAudioSource.Stop();
                 Transform landingPivotTransform = otherCollider.transform.FindChild("Connection1");
                 FireEventEnterBaseJumpEnd(landingPivotTransform);
@@ -1587,8 +1578,8 @@ public class Adventurer : MonoBehaviour
                 // which a left or right swipe is latched.
                 isInsideTurnTrigger = true;
                 lastSwipeDirection = InputManager.SwipeDirection.None;
-				PlatformPiece platformPiece2 = GetPlatformPiece(otherCollider);
-                FireEventEnterTurnTrigger(platformPiece2);
+				PlatformPiece turnPlatformPiece = GetPlatformPiece(otherCollider);
+                FireEventEnterTurnTrigger(turnPlatformPiece);
                 break;
         }
     }
@@ -2277,7 +2268,7 @@ public class Adventurer : MonoBehaviour
         }
         movementState = MovementState.MiningCart;
         FireEventMovementStateChanged(movementState);
-        cameraAnimation["CameraCrash"].speed = MaxVerticalOffset;
+        cameraAnimation["CameraCrash"].speed = 1.5f;
         cameraAnimation.Play("CameraCrash");
         adventurerAnimation.Stop();
         adventurerAnimation.Play("miningcart");
@@ -2294,7 +2285,7 @@ public class Adventurer : MonoBehaviour
     {
         isInToboggan = true;
         isAutorunEnabled = true;
-        cameraAnimation["CameraCrash"].speed = MaxVerticalOffset;
+        cameraAnimation["CameraCrash"].speed = 1.5f;
         cameraAnimation.Play("CameraCrash");
         adventurerAnimation.Stop();
         adventurerAnimation.Play("tobstand");
@@ -2335,7 +2326,7 @@ public class Adventurer : MonoBehaviour
         {
             adventurerMesh.Surfboard.SetActiveRecursively(false);
         }
-        cameraAnimation["CameraCrash"].speed = MaxVerticalOffset;
+        cameraAnimation["CameraCrash"].speed = 1.5f;
         cameraAnimation.Play("CameraCrash");
         HideItems();
     }
@@ -2352,7 +2343,7 @@ public class Adventurer : MonoBehaviour
         {
             adventurerMesh.Surfboard.SetActiveRecursively(false);
         }
-        cameraAnimation["CameraCrash"].speed = MaxVerticalOffset;
+        cameraAnimation["CameraCrash"].speed = 1.5f;
         cameraAnimation.Play("CameraCrash");
         HideItems();
     }
@@ -2568,8 +2559,8 @@ public class Adventurer : MonoBehaviour
             GameState.isSaveMePanel = false;
             // The spirit lasts 15 s. Its fade starts at 10 s (15 - 15/3), and then a crash ends
             // it.
-            Invoke("BeginSpiritFade", TripFrameTime - TripFrameTime / 3);
-            Invoke("BeginCrash", TripFrameTime);
+            Invoke("BeginSpiritFade", 15f - 15f / 3);
+            Invoke("BeginCrash", 15f);
         }
     }
 
@@ -2847,7 +2838,7 @@ public class Adventurer : MonoBehaviour
         CancelInvoke("TurnOffBoost");
         CancelInvoke("OnSlidingComplete");
         Invoke("TurnOffBoost", duration);
-        cameraAnimation["CameraCrash"].speed = MaxVerticalOffset;
+        cameraAnimation["CameraCrash"].speed = 1.5f;
         cameraAnimation.Play("CameraCrash");
         if (isParaglider)
         {
