@@ -284,8 +284,8 @@ public class DailyRewardsPopup : MonoBehaviour
 			}
 		}
         // Gift bags are cancelled unless nothing is claimable and this is the first pass, since
-        // the index grows on every call.
-        if (!GameState.IsPopupLongin && (GameState.Index < 1))
+        // the count grows on every call.
+        if (!GameState.IsPopupLongin && (GameState.DailyRewardsCheckCount < 1))
         {
 
         }
@@ -293,7 +293,7 @@ public class DailyRewardsPopup : MonoBehaviour
         {
             GameState.CancelAllGiftBag();
         }
-        GameState.Index ++;
+        GameState.DailyRewardsCheckCount ++;
     }
 
     //queues the rewards window if any reward is still unclaimed.

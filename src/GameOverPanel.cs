@@ -220,13 +220,13 @@ public class GameOverPanel : MonoBehaviour
 		PanelSource.volume = 2f * 0.2f * gameState.MusicVolume; // 0.4f
 		PanelSource.Play ();
 		
-		// Index2 is set to 2 after the check, so the gift bag is skipped only on the first game
-		// over while Index2 is still 1 or less.
-		if (GameState.Index2 > 1 && PaySdk.Instance.GetPlatform == Platform.Link)
+		// GameOverSeenMark is set to 2 after the check, so the gift bag is skipped only on the
+		// first game over while GameOverSeenMark is still 1 or less.
+		if (GameState.GameOverSeenMark > 1 && PaySdk.Instance.GetPlatform == Platform.Link)
 		{
 			GameState.PopupGreenGiftBag (-21f);
 		}
-		GameState.Index2 = 2;
+		GameState.GameOverSeenMark = 2;
 	}
 
 	void BeginMeterMove ()

@@ -1679,7 +1679,7 @@ public class GameState
 	public static bool IsPopupLongin = false;
 	public static bool IsPrpoDraw = false;
 
-    public static int Index = 0;
-    public static int Index1 = 0;
-    public static int Index2 = 0;
+    public static int DailyRewardsCheckCount = 0;
+    public static int LevelSelectSeenMark = 0;
+    public static int GameOverSeenMark = 0;
 }

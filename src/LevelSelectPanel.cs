@@ -54,7 +54,7 @@ public class LevelSelectPanel : MonoBehaviour
 		}
 		
 		GameState.FireEventMenuEntered();
-		if(!GameState.IsPopupLongin && GameState.IsHavePopup && GameState.Index1>1 && !GameState.IsPrpoDraw)
+		if(!GameState.IsPopupLongin && GameState.IsHavePopup && GameState.LevelSelectSeenMark>1 && !GameState.IsPrpoDraw)
 			{
 				GameState.IsPrpoDraw=true;
 				if(PaySdk.Instance.GetPlatform!=Platform.Telecom)
@@ -70,7 +70,7 @@ public class LevelSelectPanel : MonoBehaviour
 			}
 
 		OnQuitCancelled ();
-		GameState.Index1 = 2;
+		GameState.LevelSelectSeenMark = 2;
 	}
 	
 	void Update()
