@@ -557,14 +557,14 @@ public class GameState
 	/// </summary>
 	public static SaveKey GetCharacterSaveKey(int index)
 	{
-		int num = index;
+		int key;
 		
 		if(index > 6)
-			num = (102 + index - 7);
+			key = (102 + index - 7);
 		else
-			num = (19 + index);//characer index(0-6) -- znumber(19-25)
+			key = (19 + index);//characer index(0-6) -- znumber(19-25)
 
-		return (GameState.SaveKey)num;
+		return (GameState.SaveKey)key;
 	}
 	
 	public static int GetCharacterIndex(SaveKey saveKey)
@@ -1090,12 +1090,12 @@ public class GameState
 	/// </summary>
 	public int GetObjectiveOffset(SaveKey saveKey)
 	{
-		int obj = 0;
+		int offset = 0;
 		
 		if((int)saveKey >= (int)SaveKey.Consumables1)
-			obj = MaxLevel;
+			offset = MaxLevel;
 		
-		return obj;
+		return offset;
 	}
 	
 	public string GetObjectiveTitle(SaveKey saveKey)
