@@ -560,9 +560,9 @@ public class GameState
 		int key;
 		
 		if(index > 6)
-			key = (102 + index - 7);
+			key = ((int)SaveKey.Character7 + index - 7);
 		else
-			key = (19 + index);//characer index(0-6) -- znumber(19-25)
+			key = ((int)SaveKey.Character0 + index);//characer index(0-6) -- znumber(19-25)
 
 		return (GameState.SaveKey)key;
 	}
@@ -575,11 +575,11 @@ public class GameState
 
         // Keys up to 25 (Character0-Character6) give key - 19. Other keys are treated as
         // Character7 and above: key 105 gives 7 + 105 - 102 = 10.
-        if (key <= 25)
-            index = (int)saveKey - 19;
+        if (key <= (int)SaveKey.Character6)
+            index = (int)saveKey - (int)SaveKey.Character0;
         else
             //key102 - index7 - 102 .....Key108 - index13 - 108
-            index = (7 + (int)saveKey - 102);
+            index = (7 + (int)saveKey - (int)SaveKey.Character7);
 		
 		return index;
 	}
