@@ -110,7 +110,7 @@ public class GameOverPanel : MonoBehaviour
 		CurrentScoreText.Text = currentScore.ToString("n0");
 		CurrentDistanceText.Text = gameState.CurrentDistance.ToString("n0") + " m";
 		string _level = gameState.CurrentLevel.ToString();
-		if (gameState.CurrentLevel == 75)
+		if (gameState.CurrentLevel == GameState.MaxLevel)
 		{
 			_level += " MAX";
 		}
@@ -140,7 +140,7 @@ public class GameOverPanel : MonoBehaviour
 		// Each pass takes one full goal off the carried distance and raises the level, stopping at
 		// 75. Example: at level 1 the goal is 1*1*1 + 500*1 = 501; with 600 m carried, one pass
 		// leaves 99 m at level 2, whose goal is 8 + 1000 = 1008.
-		while (gameState.DistanceInCurrentLevel >= currentGoalDistance && gameState.CurrentLevel < 75)
+		while (gameState.DistanceInCurrentLevel >= currentGoalDistance && gameState.CurrentLevel < GameState.MaxLevel)
 		{
 			gameState.DistanceInCurrentLevel -= currentGoalDistance;
 			gameState.CurrentLevel = gameState.CurrentLevel + 1;
@@ -167,7 +167,7 @@ public class GameOverPanel : MonoBehaviour
 		VoRecap ();
 		
 		// At level 75 the meter is pinned in a fixed place and does not animate.
-		if (gameState.CurrentLevel == 75)
+		if (gameState.CurrentLevel == GameState.MaxLevel)
 		{
 			GryllsGameObject.transform.localPosition = new Vector3 (-1.745866f, -1.90726f, -0.5f);
 			NextLevelDistanceText.Text = "";

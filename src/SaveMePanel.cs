@@ -54,13 +54,13 @@ public class SaveMePanel : MonoBehaviour
 		long requiredDistance = GameState.Instance.CurrentLevel * GameState.Instance.CurrentLevel * GameState.Instance.CurrentLevel + 500 * GameState.Instance.CurrentLevel;
 		int nextMultiplier = GameState.Instance.CurrentLevel;
 		long currentDistance = GameState.Instance.DistanceInCurrentLevel + GameState.Instance.CurrentDistance;
-		while(currentDistance >= requiredDistance && nextMultiplier < 75)
+		while(currentDistance >= requiredDistance && nextMultiplier < GameState.MaxLevel)
 		{
 			currentDistance -= requiredDistance;
 			nextMultiplier++;
 			requiredDistance = nextMultiplier*nextMultiplier*nextMultiplier + 500*nextMultiplier;
 		}
-		if(nextMultiplier == 75)
+		if(nextMultiplier == GameState.MaxLevel)
 		{
 			NextLevelDistance.transform.localPosition = new Vector3(1000f,1000f,1000f);
 			MaxLevel.transform.localPosition = maxLevelPosition;
