@@ -238,10 +238,10 @@ public class GameOverPanel : MonoBehaviour
 	{
 		GryllsGameObject.transform.position = iTween.PointOnPath (PathPoints, t);
 		
-		AspectRatioScaler superSpriteText = (AspectRatioScaler) GryllsGameObject.GetComponent (typeof (AspectRatioScaler));
-		if (superSpriteText)
+		AspectRatioScaler aspectRatioScaler = (AspectRatioScaler) GryllsGameObject.GetComponent (typeof (AspectRatioScaler));
+		if (aspectRatioScaler)
 		{
-			superSpriteText.ApplyModifications ();
+			aspectRatioScaler.ApplyModifications ();
 		}
 
 		NextLevelDistanceText.Text = ((int) (currentGoalDistance - t * currentGoalDistance)).ToString () + " m";

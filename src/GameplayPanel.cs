@@ -126,8 +126,8 @@ public class GameplayPanel : MonoBehaviour
 		MusicMgr = GameObject.FindGameObjectWithTag ("AudioListener").GetComponent<MusicManager>();
 		bSourcesWerePlaying = new bool[GameSource.Length];
 		
-        Vector3 anchorPos2 = new Vector3(GUICamera.pixelRect.x + GUICamera.pixelRect.width, 0, 0);
-        Vector3 pauseBtnPos = GUICamera.ScreenToWorldPoint(anchorPos2);
+        Vector3 rightEdgeScreenPos = new Vector3(GUICamera.pixelRect.x + GUICamera.pixelRect.width, 0, 0);
+        Vector3 pauseBtnPos = GUICamera.ScreenToWorldPoint(rightEdgeScreenPos);
         pauseBtnPos.y -= 6.375025f;
         pauseBtnPos.z = 0;
         PauseButton.transform.localPosition = pauseBtnPos;
@@ -156,10 +156,10 @@ public class GameplayPanel : MonoBehaviour
 		ObjSnd3d = GameObject.FindGameObjectsWithTag("Sound3d");
 		foreach(GameObject go in ObjSnd3d)
 		{
-			AudioSource g = go.GetComponent<AudioSource>();
-			if(g != null)
+			AudioSource source = go.GetComponent<AudioSource>();
+			if(source != null)
 			{
-				g.Pause();
+				source.Pause();
 			}
 		}
         RadialMeterGameObject.SetActiveRecursively(false);
@@ -492,10 +492,10 @@ public class GameplayPanel : MonoBehaviour
 			ObjSnd3d = GameObject.FindGameObjectsWithTag("Sound3d");
 			foreach(GameObject go in ObjSnd3d)
 			{
-				AudioSource g = go.GetComponent<AudioSource>();
-				if((bool)g)
+				AudioSource source = go.GetComponent<AudioSource>();
+				if((bool)source)
 				{
-					g.Pause();
+					source.Pause();
 				}
 			}
         }
@@ -523,10 +523,10 @@ public class GameplayPanel : MonoBehaviour
 			
 			foreach(GameObject go in ObjSnd3d ?? new GameObject[0])
 			{
-				AudioSource g = go.GetComponent<AudioSource>();
-				if((bool)g)
+				AudioSource source = go.GetComponent<AudioSource>();
+				if((bool)source)
 				{
-					g.Play();
+					source.Play();
 				}
 			}
 			ObjSnd3d = null;

@@ -86,15 +86,15 @@ public class SaveMePanel : MonoBehaviour
 
     private void Instance_callGoOnBackSuccessFunDelegate()
     {
-        float  i = 2f;
+        float  money = 2f;
         
         if (PaySdk.Instance.GetPlatform == Platform.Telecom)
         {
-            i = i > 20f ? 20f : i;
+            money = money > 20f ? 20f : money;
          
        
         }
-        StartCoroutine(PayAdd(i));
+        StartCoroutine(PayAdd(money));
         Time.timeScale = 1f;
         iTween.StopByName(gameObject, "countdown");
         iTween.StopByName(Countdown.gameObject, "countdown2");		
