@@ -493,7 +493,7 @@ public class GameplayPanel : MonoBehaviour
 			foreach(GameObject go in ObjSnd3d)
 			{
 				AudioSource source = go.GetComponent<AudioSource>();
-				if((bool)source)
+				if(source)
 				{
 					source.Pause();
 				}
@@ -524,7 +524,7 @@ public class GameplayPanel : MonoBehaviour
 			foreach(GameObject go in ObjSnd3d ?? new GameObject[0])
 			{
 				AudioSource source = go.GetComponent<AudioSource>();
-				if((bool)source)
+				if(source)
 				{
 					source.Play();
 				}
