@@ -715,8 +715,7 @@ public class GameplayPanel : MonoBehaviour
     private void OnSuperBoostPressed()
     {
         GameState.Instance.SetIsObjectiveEarned(GameState.SaveKey.HeadStart, true);
-        float maxBonus = 40.0f / 3.0f;
-        float boostTime = maxBonus;
+        float boostTime = 40.0f / 3.0f;
         Adventurer.Instance.TurnOnBoost(boostTime, true, false);
         HideBoostButtons();
     }
@@ -724,8 +723,7 @@ public class GameplayPanel : MonoBehaviour
     private void OnMegaBoostPressed()
     {
         GameState.Instance.SetIsObjectiveEarned(GameState.SaveKey.SuperHeadStart, true);
-        float maxBonus = 100.0f / 3.0f;
-        float boostTime = maxBonus;
+        float boostTime = 100.0f / 3.0f;
         Adventurer.Instance.TurnOnBoost(boostTime, true, true);
         HideBoostButtons();
     }
