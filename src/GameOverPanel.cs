@@ -110,7 +110,7 @@ public class GameOverPanel : MonoBehaviour
 		CurrentScoreText.Text = currentScore.ToString("n0");
 		CurrentDistanceText.Text = gameState.CurrentDistance.ToString("n0") + " m";
 		string _level = gameState.CurrentLevel.ToString();
-		if (gameState.CurrentLevel == 75)
+		if (gameState.CurrentLevel == GameState.MaxLevel)
 		{
 			_level += " MAX";
 		}
@@ -140,7 +140,7 @@ public class GameOverPanel : MonoBehaviour
 		// Each pass takes one full goal off the carried distance and raises the level, stopping at
 		// 75. Example: at level 1 the goal is 1*1*1 + 500*1 = 501; with 600 m carried, one pass
 		// leaves 99 m at level 2, whose goal is 8 + 1000 = 1008.
-		while (gameState.DistanceInCurrentLevel >= currentGoalDistance && gameState.CurrentLevel < 75)
+		while (gameState.DistanceInCurrentLevel >= currentGoalDistance && gameState.CurrentLevel < GameState.MaxLevel)
 		{
 			gameState.DistanceInCurrentLevel -= currentGoalDistance;
 			gameState.CurrentLevel = gameState.CurrentLevel + 1;
@@ -167,7 +167,7 @@ public class GameOverPanel : MonoBehaviour
 		VoRecap ();
 		
 		// At level 75 the meter is pinned in a fixed place and does not animate.
-		if (gameState.CurrentLevel == 75)
+		if (gameState.CurrentLevel == GameState.MaxLevel)
 		{
 			GryllsGameObject.transform.localPosition = new Vector3 (-1.745866f, -1.90726f, -0.5f);
 			NextLevelDistanceText.Text = "";
@@ -220,13 +220,13 @@ public class GameOverPanel : MonoBehaviour
 		PanelSource.volume = 2f * 0.2f * gameState.MusicVolume; // 0.4f
 		PanelSource.Play ();
 		
-		// Index2 is set to 2 after the check, so the gift bag is skipped only on the first game
-		// over while Index2 is still 1 or less.
-		if (GameState.Index2 > 1 && PaySdk.Instance.GetPlatform == Platform.Link)
+		// GameOverSeenMark is set to 2 after the check, so the gift bag is skipped only on the
+		// first game over while GameOverSeenMark is still 1 or less.
+		if (GameState.GameOverSeenMark > 1 && PaySdk.Instance.GetPlatform == Platform.Link)
 		{
 			GameState.PopupGreenGiftBag (-21f);
 		}
-		GameState.Index2 = 2;
+		GameState.GameOverSeenMark = 2;
 	}
 
 	void BeginMeterMove ()
@@ -238,10 +238,10 @@ public class GameOverPanel : MonoBehaviour
 	{
 		GryllsGameObject.transform.position = iTween.PointOnPath (PathPoints, t);
 		
-		AspectRatioScaler superSpriteText = (AspectRatioScaler) GryllsGameObject.GetComponent (typeof (AspectRatioScaler));
-		if (superSpriteText)
+		AspectRatioScaler aspectRatioScaler = (AspectRatioScaler) GryllsGameObject.GetComponent (typeof (AspectRatioScaler));
+		if (aspectRatioScaler)
 		{
-			superSpriteText.ApplyModifications ();
+			aspectRatioScaler.ApplyModifications ();
 		}
 
 		NextLevelDistanceText.Text = ((int) (currentGoalDistance - t * currentGoalDistance)).ToString () + " m";

@@ -557,14 +557,14 @@ public class GameState
 	/// </summary>
 	public static SaveKey GetCharacterSaveKey(int index)
 	{
-		int num = index;
+		int key;
 		
 		if(index > 6)
-			num = (102 + index - 7);
+			key = ((int)SaveKey.Character7 + index - 7);
 		else
-			num = (19 + index);//characer index(0-6) -- znumber(19-25)
+			key = ((int)SaveKey.Character0 + index);//characer index(0-6) -- znumber(19-25)
 
-		return (GameState.SaveKey)num;
+		return (GameState.SaveKey)key;
 	}
 	
 	public static int GetCharacterIndex(SaveKey saveKey)
@@ -575,11 +575,11 @@ public class GameState
 
         // Keys up to 25 (Character0-Character6) give key - 19. Other keys are treated as
         // Character7 and above: key 105 gives 7 + 105 - 102 = 10.
-        if (key <= 25)
-            index = (int)saveKey - 19;
+        if (key <= (int)SaveKey.Character6)
+            index = (int)saveKey - (int)SaveKey.Character0;
         else
             //key102 - index7 - 102 .....Key108 - index13 - 108
-            index = (7 + (int)saveKey - 102);
+            index = (7 + (int)saveKey - (int)SaveKey.Character7);
 		
 		return index;
 	}
@@ -1090,12 +1090,12 @@ public class GameState
 	/// </summary>
 	public int GetObjectiveOffset(SaveKey saveKey)
 	{
-		int obj = 0;
+		int offset = 0;
 		
 		if((int)saveKey >= (int)SaveKey.Consumables1)
-			obj = MaxLevel;
+			offset = MaxLevel;
 		
-		return obj;
+		return offset;
 	}
 	
 	public string GetObjectiveTitle(SaveKey saveKey)
@@ -1679,7 +1679,7 @@ public class GameState
 	public static bool IsPopupLongin = false;
 	public static bool IsPrpoDraw = false;
 
-    public static int Index = 0;
-    public static int Index1 = 0;
-    public static int Index2 = 0;
+    public static int DailyRewardsCheckCount = 0;
+    public static int LevelSelectSeenMark = 0;
+    public static int GameOverSeenMark = 0;
 }

@@ -54,13 +54,13 @@ public class SaveMePanel : MonoBehaviour
 		long requiredDistance = GameState.Instance.CurrentLevel * GameState.Instance.CurrentLevel * GameState.Instance.CurrentLevel + 500 * GameState.Instance.CurrentLevel;
 		int nextMultiplier = GameState.Instance.CurrentLevel;
 		long currentDistance = GameState.Instance.DistanceInCurrentLevel + GameState.Instance.CurrentDistance;
-		while(currentDistance >= requiredDistance && nextMultiplier < 75)
+		while(currentDistance >= requiredDistance && nextMultiplier < GameState.MaxLevel)
 		{
 			currentDistance -= requiredDistance;
 			nextMultiplier++;
 			requiredDistance = nextMultiplier*nextMultiplier*nextMultiplier + 500*nextMultiplier;
 		}
-		if(nextMultiplier == 75)
+		if(nextMultiplier == GameState.MaxLevel)
 		{
 			NextLevelDistance.transform.localPosition = new Vector3(1000f,1000f,1000f);
 			MaxLevel.transform.localPosition = maxLevelPosition;
@@ -86,15 +86,15 @@ public class SaveMePanel : MonoBehaviour
 
     private void Instance_callGoOnBackSuccessFunDelegate()
     {
-        float  i = 2f;
+        float  money = 2f;
         
         if (PaySdk.Instance.GetPlatform == Platform.Telecom)
         {
-            i = i > 20f ? 20f : i;
+            money = money > 20f ? 20f : money;
          
        
         }
-        StartCoroutine(PayAdd(i));
+        StartCoroutine(PayAdd(money));
         Time.timeScale = 1f;
         iTween.StopByName(gameObject, "countdown");
         iTween.StopByName(Countdown.gameObject, "countdown2");		
