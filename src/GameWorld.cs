@@ -1679,11 +1679,11 @@ public class GameWorld : MonoBehaviour
 	{
 		Transform collectibleTransform = collectibleGameObject.transform;
 		Vector3 screenPos = mainCamera.WorldToScreenPoint(Adventurer.AdventurerTransform.position);
-		Vector3 pos2 = GUICamera.ScreenToWorldPoint(screenPos);
-		pos2.z = 1;
+		Vector3 guiPosition = GUICamera.ScreenToWorldPoint(screenPos);
+		guiPosition.z = 1;
 		
 		collectibleSpawner.Recycle(collectibleGameObject);
-		collectibleTransform.position = pos2;
+		collectibleTransform.position = guiPosition;
 		
 		coinsMovingToMeter.Add(collectibleGameObject);
 		collectibleTransform.GetChild(0).gameObject.layer = (int)GameLayer.Movement;
@@ -2045,9 +2045,9 @@ public class GameWorld : MonoBehaviour
 	{
 		PlatformPiece platformPiece = platformGameObject.GetComponent<PlatformPiece>();
 		
-		Collectible[] childTransforms = platformGameObject.GetComponentsInChildren<Collectible>();
-		foreach (Collectible collectibleTransform in childTransforms) {
-			collectibleSpawner.Recycle(collectibleTransform.gameObject);
+		Collectible[] collectibles = platformGameObject.GetComponentsInChildren<Collectible>();
+		foreach (Collectible collectible in collectibles) {
+			collectibleSpawner.Recycle(collectible.gameObject);
 		}
 		
 		if(platformPiece.AttachedPowerUp != null)
@@ -3443,26 +3443,26 @@ public class GameWorld : MonoBehaviour
 						// base height halfway along the piece.
 						float percentComplete = (currentMagnitude / connectionLength);
 						
-						float yPositionInt = (-4f * percentComplete * percentComplete) + (4f * percentComplete);
-						if(yPositionInt < 0f)
+						float arcHeight = (-4f * percentComplete * percentComplete) + (4f * percentComplete);
+						if(arcHeight < 0f)
 						{
 							collectibleSpawnState = CollectibleSpawnState.Normal;
 						}
 						
 						const float collectibleJumpHeight = 2f;
-						newPosition.y = CollectibleBaseHeight + (yPositionInt * collectibleJumpHeight);
+						newPosition.y = CollectibleBaseHeight + (arcHeight * collectibleJumpHeight);
 						break;
 					case CollectibleSpawnState.Sliding:
 						// Slow, return and repeat the wave function, do not scale with speed
-						float currentMagnitude2 = (newPosition - firstConnectionPosition).magnitude;
+						float slideMagnitude = (newPosition - firstConnectionPosition).magnitude;
 						// The sine wave keeps its phase across pieces through
 						// collectibleSlidingDistance and repeats every three piece lengths.
-						float percentComplete2 = (collectibleSlidingDistance + currentMagnitude2) / (3f * connectionLength);
+						float slidePercentComplete = (collectibleSlidingDistance + slideMagnitude) / (3f * connectionLength);
 	
-						float cosineValue = Mathf.Sin(2 * Mathf.PI * percentComplete2);
-						newPosition.x = cosineValue;
+						float sineValue = Mathf.Sin(2 * Mathf.PI * slidePercentComplete);
+						newPosition.x = sineValue;
 						
-						if(cosineValue > 1f || cosineValue < -1f)
+						if(sineValue > 1f || sineValue < -1f)
 						{
 							collectibleSpawnState = CollectibleSpawnState.Normal;
 							collectibleSlidingDistance = 0f;
@@ -3470,8 +3470,8 @@ public class GameWorld : MonoBehaviour
 						break;
 					
 					case CollectibleSpawnState.BaseJumping:
-						float currentMagnitude3 = newPosition.y - firstConnectionPosition.y;
-						float percentComplete3 = currentMagnitude3 / connectionLength;
+						float heightGained = newPosition.y - firstConnectionPosition.y;
+						float heightPercentComplete = heightGained / connectionLength;
 						
 						switch(coinPatternType)
 						{
@@ -3480,7 +3480,7 @@ public class GameWorld : MonoBehaviour
 						case CoinPatternType.Spiral:
 							// During base jumps, progress comes from the height gained. x follows
 							// a cosine of amplitude 2.65, and the spiral also adds a sine to z.
-							newPosition.x = -2.65f * (Mathf.Cos(9.424778f * percentComplete3));
+							newPosition.x = -2.65f * (Mathf.Cos(9.424778f * heightPercentComplete));
 							break;
 						}
 						
@@ -3488,7 +3488,7 @@ public class GameWorld : MonoBehaviour
 						{
 						case CoinPatternType.VerticalWave:
 						case CoinPatternType.Spiral:
-							newPosition.z = originalFirstConnectorZ + 2.65f * (Mathf.Sin(9.424778f * percentComplete3));
+							newPosition.z = originalFirstConnectorZ + 2.65f * (Mathf.Sin(9.424778f * heightPercentComplete));
 							break;
 						}
 						break;
@@ -3598,43 +3598,43 @@ public class GameWorld : MonoBehaviour
 					if(UnityEngine.Random.Range(0, 100) > 50) // seems to be more bushes than trees
 					{
 						float visualObstacleX = UnityEngine.Random.Range(-12f, -8f);
-						float visualObstacleZ = UnityEngine.Random.Range(-8f,	-3.5f);
-						float visualObstacleRotation = UnityEngine.Random.Range(4f, 6f);
+						float visualObstacleY = UnityEngine.Random.Range(-8f,	-3.5f);
+						float visualObstacleZ = UnityEngine.Random.Range(4f, 6f);
 						if(environmentBeingGenerated == Environment.Patagonia)
 						{
 							visualObstacleX = UnityEngine.Random.Range(-11f, -7.7f);
-							visualObstacleZ = UnityEngine.Random.Range(-6f,	-2.5f);
+							visualObstacleY = UnityEngine.Random.Range(-6f,	-2.5f);
 						}
 						else if(environmentBeingGenerated == Environment.Jungle)
 						{
 							visualObstacleX = UnityEngine.Random.Range(-4f, -2.5f);
-							visualObstacleZ = UnityEngine.Random.Range(-3f, -1.5f);
-							visualObstacleRotation = 74f;
+							visualObstacleY = UnityEngine.Random.Range(-3f, -1.5f);
+							visualObstacleZ = 74f;
 						}
                         else if(environmentBeingGenerated == Environment.Swamp)
                         {
                             visualObstacleX = UnityEngine.Random.Range(-11f, -7.6f);
-                            visualObstacleZ = UnityEngine.Random.Range(-6f,	-4f);
+                            visualObstacleY = UnityEngine.Random.Range(-6f,	-4f);
                         }
 						else if(environmentBeingGenerated == Environment.Sahara)
 						{
 							visualObstacleX = UnityEngine.Random.Range(-10f, -6f);
-							visualObstacleZ = UnityEngine.Random.Range(0f, 2.5f);
+							visualObstacleY = UnityEngine.Random.Range(0f, 2.5f);
 						}
 						visualObstacleCache = TreesCaches[(int)environmentBeingGenerated];
 						
-						GameObject tree1GameObject = visualObstacleCache.Spawn();
-						CachedItem tree1Script = tree1GameObject.GetComponent<CachedItem>();
-						tree1Script.ParentCache = visualObstacleCache;
-						childPlatformPiece.AddCachedItem(tree1Script);
+						GameObject leftTreeGameObject = visualObstacleCache.Spawn();
+						CachedItem leftTreeScript = leftTreeGameObject.GetComponent<CachedItem>();
+						leftTreeScript.ParentCache = visualObstacleCache;
+						childPlatformPiece.AddCachedItem(leftTreeScript);
 						
-						Transform tree1Transform = tree1GameObject.transform;
-						tree1Transform.parent = childPlatformTransform;
-						Quaternion tree1Quaternion = Quaternion.identity;
-						tree1Transform.localRotation = tree1Quaternion;
-						// The vector is built from visualObstacleX, visualObstacleZ and
-						// visualObstacleRotation in that order.
-						tree1Transform.localPosition = new Vector3(visualObstacleX, visualObstacleZ, visualObstacleRotation);
+						Transform leftTreeTransform = leftTreeGameObject.transform;
+						leftTreeTransform.parent = childPlatformTransform;
+						Quaternion leftTreeQuaternion = Quaternion.identity;
+						leftTreeTransform.localRotation = leftTreeQuaternion;
+						// The vector is built from visualObstacleX, visualObstacleY and
+						// visualObstacleZ in that order.
+						leftTreeTransform.localPosition = new Vector3(visualObstacleX, visualObstacleY, visualObstacleZ);
 					}
 					
 					break;
@@ -3642,42 +3642,42 @@ public class GameWorld : MonoBehaviour
 					if(UnityEngine.Random.Range(0, 100) > 50) // seems to be more bushes than trees
 					{
 						float visualObstacleX = UnityEngine.Random.Range(8f,	12f);
-						float visualObstacleZ = UnityEngine.Random.Range(-5f,	-3.5f);
-						float visualObstacleRotation = UnityEngine.Random.Range(4f, 6f);
+						float visualObstacleY = UnityEngine.Random.Range(-5f,	-3.5f);
+						float visualObstacleZ = UnityEngine.Random.Range(4f, 6f);
 						
 						if(environmentBeingGenerated == Environment.Patagonia)
 						{
 							visualObstacleX = UnityEngine.Random.Range(8.5f, 12f);
-							visualObstacleZ = UnityEngine.Random.Range(-6f,	-2.5f);
+							visualObstacleY = UnityEngine.Random.Range(-6f,	-2.5f);
 						}
 						else if(environmentBeingGenerated == Environment.Jungle)
 						{
 							visualObstacleX = UnityEngine.Random.Range(14f, MinSpeed);
-							visualObstacleZ = UnityEngine.Random.Range(-3f, -1.5f);
-							visualObstacleRotation = 74f;
+							visualObstacleY = UnityEngine.Random.Range(-3f, -1.5f);
+							visualObstacleZ = 74f;
 						}
                         else if(environmentBeingGenerated == Environment.Swamp)
                         {
                             visualObstacleX = UnityEngine.Random.Range(7.8f, 11f);
-                            visualObstacleZ = UnityEngine.Random.Range(-6f, -4f);
+                            visualObstacleY = UnityEngine.Random.Range(-6f, -4f);
                         }
 						else if(environmentBeingGenerated == Environment.Sahara)
 						{
 							visualObstacleX = UnityEngine.Random.Range(10f, 14f);
-							visualObstacleZ = UnityEngine.Random.Range(0f, 2.5f);
+							visualObstacleY = UnityEngine.Random.Range(0f, 2.5f);
 						}
 						visualObstacleCache = TreesCaches[(int)environmentBeingGenerated];
 						
-						GameObject tree2GameObject = visualObstacleCache.Spawn();
-						CachedItem tree2Script = tree2GameObject.GetComponent<CachedItem>();
-						tree2Script.ParentCache = visualObstacleCache;
-						childPlatformPiece.AddCachedItem(tree2Script);
+						GameObject rightTreeGameObject = visualObstacleCache.Spawn();
+						CachedItem rightTreeScript = rightTreeGameObject.GetComponent<CachedItem>();
+						rightTreeScript.ParentCache = visualObstacleCache;
+						childPlatformPiece.AddCachedItem(rightTreeScript);
 						
-						Transform tree2Transform = tree2GameObject.transform;
-						tree2Transform.parent = childPlatformTransform;
-						Quaternion tree2Quaternion = Quaternion.identity;
-						tree2Transform.localRotation = tree2Quaternion;
-						tree2Transform.localPosition = new Vector3(visualObstacleX, visualObstacleZ, visualObstacleRotation);
+						Transform rightTreeTransform = rightTreeGameObject.transform;
+						rightTreeTransform.parent = childPlatformTransform;
+						Quaternion rightTreeQuaternion = Quaternion.identity;
+						rightTreeTransform.localRotation = rightTreeQuaternion;
+						rightTreeTransform.localPosition = new Vector3(visualObstacleX, visualObstacleY, visualObstacleZ);
 					}
 					break;
 				}
@@ -3704,22 +3704,22 @@ public class GameWorld : MonoBehaviour
 						    Transform visualObstacleTransform = visualObstacleGameObject.transform;
 						    visualObstacleTransform.parent = childPlatformTransform;
 						    Quaternion visualObstacleQuaternion = Quaternion.identity;
+						    float newY = 0f;
 						    float newX = 0f;
-						    float newZ = 0f;
 						    if(duneType == 0)
 						    {
 							    visualObstacleQuaternion = Quaternion.Euler(0f, 180f, 0f);
-							    newZ = UnityEngine.Random.Range(-3f, 1f);
-					    	    newX = UnityEngine.Random.Range(-5f, 0f);
+							    newX = UnityEngine.Random.Range(-3f, 1f);
+					    	    newY = UnityEngine.Random.Range(-5f, 0f);
 						    }
 						    else
 						    {
-                                newZ = UnityEngine.Random.Range(-1f, 3f);
-						        newX = UnityEngine.Random.Range(-5f, 0f);
+                                newX = UnityEngine.Random.Range(-1f, 3f);
+						        newY = UnityEngine.Random.Range(-5f, 0f);
 						    }
 						    visualObstacleTransform.localRotation = visualObstacleQuaternion;
-						    // The vector is built from newZ, newX and 0 in that order.
-						    visualObstacleTransform.localPosition = new Vector3(newZ, newX, 0f);
+						    // The vector is built from newX, newY and 0 in that order.
+						    visualObstacleTransform.localPosition = new Vector3(newX, newY, 0f);
 						    break;
                         }
 					}
@@ -3788,7 +3788,7 @@ public class GameWorld : MonoBehaviour
 	private int GetPieceIndex(PlatformPiece platform)
 	{
 		int index = 0;
-		for(Transform transform = platform.transform; transform != platformTransforms[index]; index++)
+		for(Transform pieceTransform = platform.transform; pieceTransform != platformTransforms[index]; index++)
 		{
 		}
 		
