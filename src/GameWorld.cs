@@ -772,9 +772,8 @@ public class GameWorld : MonoBehaviour
 			.position(new Vector3(0f, 0f, -20f), false, false)
 			.setEaseType(EaseType.Linear);
 		
-		Vector3 pos =  new Vector3(0f, -1f, 0f);
 		enterBaseJumpCameraMoveTweenConfig = new TweenConfig()
-			.localPosition(pos, false, true, false)
+			.localPosition(new Vector3(0f, -1f, 0f), false, true, false)
 			.eulerAngles(new Vector3(-20f, 0f, 0f), false)
 			.setEaseType(EaseType.Linear);
 		
@@ -1826,8 +1825,7 @@ public class GameWorld : MonoBehaviour
 		acceleration = (currentSpeed - currentMaxSpeed) * 0.5f;
 		
 		// boost - no more camera forward
-		Vector3 cameraLocalPosition = initialCameraLocalPosition;
-		CameraTransform.localPosition = cameraLocalPosition;
+		CameraTransform.localPosition = initialCameraLocalPosition;
 	}
 	
 	/// <summary>
@@ -3630,8 +3628,7 @@ public class GameWorld : MonoBehaviour
 						
 						Transform leftTreeTransform = leftTreeGameObject.transform;
 						leftTreeTransform.parent = childPlatformTransform;
-						Quaternion leftTreeQuaternion = Quaternion.identity;
-						leftTreeTransform.localRotation = leftTreeQuaternion;
+						leftTreeTransform.localRotation = Quaternion.identity;
 						// The vector is built from visualObstacleX, visualObstacleY and
 						// visualObstacleZ in that order.
 						leftTreeTransform.localPosition = new Vector3(visualObstacleX, visualObstacleY, visualObstacleZ);
@@ -3675,8 +3672,7 @@ public class GameWorld : MonoBehaviour
 						
 						Transform rightTreeTransform = rightTreeGameObject.transform;
 						rightTreeTransform.parent = childPlatformTransform;
-						Quaternion rightTreeQuaternion = Quaternion.identity;
-						rightTreeTransform.localRotation = rightTreeQuaternion;
+						rightTreeTransform.localRotation = Quaternion.identity;
 						rightTreeTransform.localPosition = new Vector3(visualObstacleX, visualObstacleY, visualObstacleZ);
 					}
 					break;
