@@ -4011,7 +4011,7 @@ public class GameWorld : MonoBehaviour
 					if(!wasDisplayed && friendScores[i].alias != null && totalDistanceTravelled > friendScores[i].score
 							&& !gameState.ZenModeActive)
 					{
-						FriendScore score = (FriendScore)friendScores[i];
+						FriendScore score = friendScores[i];
 						if(basePlatformPiece.PreviousPiece.PieceType == PlatformPiece.PlatformType.Intersection)
 						{
 							if(isLeft)
