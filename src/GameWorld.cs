@@ -448,8 +448,8 @@ public class GameWorld : MonoBehaviour
 	// Boost Fire
 	public List<AudioSource> StampedeSources = new List<AudioSource>();
 
-	private List<int> randomPowerUpCacheValues = new List<int>(20);
-	private List<int> randomPowerUpCountdownValues = new List<int>(20);
+	private List<int> randomPowerUpCacheValues = new List<int>(StoredRandomCount);
+	private List<int> randomPowerUpCountdownValues = new List<int>(StoredRandomCount);
 
 	public class FriendScore
 	{
@@ -920,7 +920,7 @@ public class GameWorld : MonoBehaviour
 			currentPowerUpCaches.Add(BoostCache);
 		currentPowerUpCacheRandomIndex = 0; currentPowerUpCountdownRandomIndex = 0;
 		randomPowerUpCacheValues.Clear(); randomPowerUpCountdownValues.Clear();
-		for(int i = 0; i < 20; i++)
+		for(int i = 0; i < StoredRandomCount; i++)
 		{
 			randomPowerUpCacheValues.Add(RandomRange(0, currentPowerUpCaches.Count));
 			randomPowerUpCountdownValues.Add(RandomRange(35, 45));
@@ -2609,7 +2609,7 @@ public class GameWorld : MonoBehaviour
 							// way.
 							int newCountdown = randomPowerUpCountdownValues[currentPowerUpCountdownRandomIndex];
 							currentPowerUpCountdownRandomIndex++;
-							if(currentPowerUpCountdownRandomIndex == 20)
+							if(currentPowerUpCountdownRandomIndex == StoredRandomCount)
 							{
 								currentPowerUpCountdownRandomIndex = 0;
 							}
@@ -2629,7 +2629,7 @@ public class GameWorld : MonoBehaviour
 									// newCountdown is reused here to hold the cache index.
 									newCountdown = randomPowerUpCacheValues[currentPowerUpCacheRandomIndex];
 									currentPowerUpCacheRandomIndex++;
-									if(currentPowerUpCacheRandomIndex == 20)
+									if(currentPowerUpCacheRandomIndex == StoredRandomCount)
 									{
 										currentPowerUpCacheRandomIndex = 0;
 									}
@@ -2848,7 +2848,7 @@ public class GameWorld : MonoBehaviour
 				{
 					spawnTowerTunnel++;
 					
-					spawnTowerTunnel = Mathf.Clamp(spawnTowerTunnel, 0, 20);
+					spawnTowerTunnel = Mathf.Clamp(spawnTowerTunnel, 0, SPAWN_TUNNEL_RATE);
 				}
 				
 				// The countdown is frozen in tutorial step 0 and on treasure branches.
@@ -3112,7 +3112,7 @@ public class GameWorld : MonoBehaviour
 	/// </summary>
 	private void checkToSpawnTunnelTower(PlatformPiece basePlatformPiece, out PrefabCache platformPrefabCache)
 	{
-		if(spawnTowerTunnel % 20 == 0)
+		if(spawnTowerTunnel % SPAWN_TUNNEL_RATE == 0)
 		{
 			if ((basePlatformPiece.PieceType == PlatformPiece.PlatformType.Straight || 
 					basePlatformPiece.PieceType == PlatformPiece.PlatformType.StraightNoCoins))
