@@ -717,7 +717,7 @@ public class GameWorld : MonoBehaviour
 			.onComplete(delegate(AbstractTween thisTween)
 			{
 				Transform collectibleTransform = (Transform)((Tween)thisTween).target;
-				float distance = UnityEngine.Random.Range(MinGrubSpawnDistance, 2000f);
+				float distance = UnityEngine.Random.Range(1000f, 2000f);
 				collectibleTransform.position = new Vector3(distance, distance, -distance);
 
 				collectibleTransform.GetChild(0).gameObject.layer = (int)GameLayer.Collectible;
@@ -893,7 +893,7 @@ public class GameWorld : MonoBehaviour
 		hasEnteredGully = false;
 		hasGeneratedFirstIncline = false;
 		
-		float levelPercentage = gameState.CurrentLevel / ParagliderMaxSpeed;
+		float levelPercentage = gameState.CurrentLevel / (float)GameState.MaxLevel;
 		goldenGrubDistance = MinGrubSpawnDistance + (levelPercentage * (4000));
 		tutorialIndex = gameState.IsTutorialActive ? 0 : -1;
 		tutorialSectionsCountdown = 5;
@@ -1660,10 +1660,9 @@ public class GameWorld : MonoBehaviour
 			WaterTransforms[i].position = position;
 		}
 		
-		// AnimalsJumpDelay (0.2) is reused here as the threshold, giving the voice line a 20%
-		// chance.
+		// A threshold of 0.2 gives the voice line a 20% chance.
 		float percentChance = UnityEngine.Random.Range(0f, 1f);
-		if(percentChance < AnimalsJumpDelay)
+		if(percentChance < 0.2f)
 		{
 			AudioMgr.Instance.PlayVO(VoBearEscape);
 		}
@@ -1715,7 +1714,7 @@ public class GameWorld : MonoBehaviour
 	{
 		GameObject collectibleObject = (GameObject)parameters;
 		Transform collectibleTransform = collectibleObject.transform;
-		float distance = UnityEngine.Random.Range(MinGrubSpawnDistance, 2000f);
+		float distance = UnityEngine.Random.Range(1000f, 2000f);
 		collectibleTransform.position = new Vector3(distance, distance, -distance);
 		collectibleTransform.GetChild(0).gameObject.layer = (int)GameLayer.Collectible;
 		coinsMovingToMeter.Remove(collectibleObject);
@@ -1730,7 +1729,7 @@ public class GameWorld : MonoBehaviour
 		foreach(GameObject coinGameObject in coinsMovingToMeter)
 		{
 			Transform collectibleTransform = coinGameObject.transform;
-			float distance =  UnityEngine.Random.Range(MinGrubSpawnDistance, 2000f);
+			float distance =  UnityEngine.Random.Range(1000f, 2000f);
 			collectibleTransform.position = new Vector3(distance, distance, -distance);
 			collectibleTransform.GetChild(0).gameObject.layer = (int)GameLayer.Collectible;
 		}
@@ -2054,7 +2053,7 @@ public class GameWorld : MonoBehaviour
 			{
 				wasGoldenGrubSpawned = false;
 				
-				float levelPercentage = gameState.CurrentLevel / ParagliderMaxSpeed;
+				float levelPercentage = gameState.CurrentLevel / (float)GameState.MaxLevel;
 				goldenGrubDistance = distanceTravelled + (0.15f * (MinGrubSpawnDistance + (levelPercentage * (4000))));
 			}
 			platformPiece.AttachedPowerUp.Recycle();
@@ -2196,8 +2195,8 @@ public class GameWorld : MonoBehaviour
 					if(tutorialSectionsCountdown == 0)
 					{
 						// Each tutorial step sets fewer remaining sections, spaces obstacles, and
-						// schedules its next prompt. The delay at step 2 is the MinSpeed value, 15
-						// s. Step 4 turns the tutorial off with index -1.
+						// schedules its next prompt. The delay at step 2 is 15 s. Step 4 turns the
+						// tutorial off with index -1.
 						tutorialIndex++;
 						
 						if(tutorialIndex == 1)
@@ -2214,7 +2213,7 @@ public class GameWorld : MonoBehaviour
 							
 							obstacleCountdown = 10;
 							
-							Invoke("ShowTutorial", MinSpeed);
+							Invoke("ShowTutorial", 15f);
 						}
 						else if(tutorialIndex == 3)
 						{
@@ -3649,7 +3648,7 @@ public class GameWorld : MonoBehaviour
 						}
 						else if(environmentBeingGenerated == Environment.Jungle)
 						{
-							visualObstacleX = UnityEngine.Random.Range(14f, MinSpeed);
+							visualObstacleX = UnityEngine.Random.Range(14f, 15f);
 							visualObstacleY = UnityEngine.Random.Range(-3f, -1.5f);
 							visualObstacleZ = 74f;
 						}
