@@ -33,18 +33,18 @@ public class Stampede : MonoBehaviour {
 	/// </summary>
 	void FixedUpdate ()
     {
-        foreach (Transform transform in AnimalTransforms)
+        foreach (Transform animalTransform in AnimalTransforms)
         {
             // Inside FixedUpdate, Time.deltaTime returns the fixed timestep.
             float offsetX = -Speed * Time.deltaTime;
-            Vector3 currentPosition = transform.localPosition;
+            Vector3 currentPosition = animalTransform.localPosition;
             currentPosition.x += offsetX;
             if (currentPosition.x <= endX)
             {
                 currentPosition.x = startX + (currentPosition.x - endX);
             }
 
-            transform.localPosition = currentPosition;
+            animalTransform.localPosition = currentPosition;
         }
 	}
 }
