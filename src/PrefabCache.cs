@@ -75,10 +75,10 @@ public class PrefabCache : MonoBehaviour
 		return go;
 	}
 	
-	public void Recycle(GameObject obj)
+	public void Recycle(GameObject recycledObject)
 	{
-		obj.transform.parent = CacheTransform;
-		queue.Enqueue(obj);
-		obj.SetActiveRecursively(false);
+		recycledObject.transform.parent = CacheTransform;
+		queue.Enqueue(recycledObject);
+		recycledObject.SetActiveRecursively(false);
 	}
 }
