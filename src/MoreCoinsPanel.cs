@@ -83,7 +83,7 @@ public class MoreCoinsPanel : MonoBehaviour
 			SessionStats.Instance.UpdateGameFlow(gameObject.name);
 			
 			isProductListReceived = false;
-			 UpdatefeitItem();
+			 UpdateCounterfeitItems();
 			if (GameState.AMAZON)
 			{
 				retrieveAmazonItemList();
@@ -153,7 +153,7 @@ public class MoreCoinsPanel : MonoBehaviour
 			}
 		}
 		
-		 UpdatefeitItem();
+		 UpdateCounterfeitItems();
 		
 		if (GameState.AMAZON)
 		{
@@ -204,7 +204,7 @@ public class MoreCoinsPanel : MonoBehaviour
 		PaySdk.Instance.callBackFailFunDelegate += new PaySdk.CallBackDelegate(Instance_callBackFailFunDelegate);
 	}
 	
-	private void UpdatefeitItem()
+	private void UpdateCounterfeitItems()
 	{
 		updateCounterfeitItem(coinCounterfeiter, GameState.Instance.CoinCounterfeit);
 		updateCounterfeitItem(premiumCounterfeiter, GameState.Instance.PremiumCounterfeit);
@@ -263,7 +263,7 @@ public class MoreCoinsPanel : MonoBehaviour
       
 		OnCoinsUpdated();
         OnGrubsUpdated();
-		UpdatefeitItem();
+		UpdateCounterfeitItems();
 	}
 	
 	void OnInput( ref POINTER_INFO ptr )
