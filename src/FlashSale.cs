@@ -467,7 +467,7 @@ public class FlashSale : MonoBehaviour {
 			// picked last.
 			storeItemDescription		= IAPDescription;
 			storeItemDescription.SetCharacterSize(iapStoreSaleCharacterSize);
-			storeItemDescription.Text	= saleItemCost.ToString("n0") + ((int)IAPSaleItem.currencyType == 0 ? " " : " " + Localization.instance.Get("Generic.Grubs"));
+			storeItemDescription.Text	= saleItemCost.ToString("n0") + (IAPSaleItem.currencyType == MoreCoinsItem.CurrencyType.Coins ? " " : " " + Localization.instance.Get("Generic.Grubs"));
 		}
 		else {
 			storeItemIapPrice.Text		= string.Empty;
@@ -706,7 +706,7 @@ public class FlashSale : MonoBehaviour {
 	{
 		get {
 			if(_IAPSale)
-				return Localization.instance.Get("FlashSale.Popup.IAP").Replace("%N", saleItemOldCost.ToString("n0") + ((int)IAPSaleItem.currencyType == 0 ? " " + Localization.instance.Get("Generic.Coins").ToLowerInvariant() : " " + Localization.instance.Get("Generic.Grubs").ToLowerInvariant())).Replace("%M", (saleItemCost - saleItemOldCost).ToString("n0"));
+				return Localization.instance.Get("FlashSale.Popup.IAP").Replace("%N", saleItemOldCost.ToString("n0") + (IAPSaleItem.currencyType == MoreCoinsItem.CurrencyType.Coins ? " " + Localization.instance.Get("Generic.Coins").ToLowerInvariant() : " " + Localization.instance.Get("Generic.Grubs").ToLowerInvariant())).Replace("%M", (saleItemCost - saleItemOldCost).ToString("n0"));
 			return	saleItem.DescriptionText.Text;
 		}
 	}
