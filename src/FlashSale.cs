@@ -69,16 +69,16 @@ public class FlashSale : MonoBehaviour {
         }
     }
 
-    private string addZeroes(int _num)
+    private string addZeroes(int value)
     {
         string returnString = "";
-        if (_num >= 10)
+        if (value >= 10)
         {
-            returnString = _num.ToString();
+            returnString = value.ToString();
         }
         else
         {
-            returnString = "0" + _num;
+            returnString = "0" + value;
         }
 
         return returnString;
@@ -535,8 +535,8 @@ public class FlashSale : MonoBehaviour {
 		long	currentCoins		= GameState.Instance.Coins;
 		int	currentPremium		= GameState.Instance.GrubCount;
 
-		List<StoreItem>	affordableWithCoins 	= new List<StoreItem>();
-		List<StoreItem>	affordableWithGrubs		= new List<StoreItem>();
+		List<StoreItem>	outOfReachWithCoins 	= new List<StoreItem>();
+		List<StoreItem>	outOfReachWithGrubs		= new List<StoreItem>();
 		int					freeItemCount 		= 0;
 		List<StoreItem>	allItems				= new List<StoreItem>();
 
@@ -551,17 +551,17 @@ public class FlashSale : MonoBehaviour {
 			if( item && itemIsAllowed(item) ) {
 				allItems.Add(item);
 				
-				// Despite the list names, items go in when even at 10% off they cost more than the
-				// player has, meaning out of reach.
+				// Items go in when even at 10% off they cost more than the player has, meaning out
+				// of reach.
 				if( item.Cost-item.Cost*PercentDecreaseOptions[0] > currentCoins ) {
-					affordableWithCoins.Add(item);
+					outOfReachWithCoins.Add(item);
 					if( item.GrubCost == 0 ) {
 						freeItemCount++;
 					}
 				}
 
 				if( item.GrubCost-1 > currentPremium ) {
-					affordableWithGrubs.Add(item);
+					outOfReachWithGrubs.Add(item);
 				}
 			}
 		}
@@ -569,7 +569,7 @@ public class FlashSale : MonoBehaviour {
 		// Ratio of out-of-reach items by coins (not counting those with no grub cost) to those out
 		// of reach by grubs. With 0 grub items the result is infinite or NaN; NaN fails >= 1 and
 		// so chooses premium.
-		float chanceOfGrubs		= (float)(affordableWithCoins.Count-freeItemCount)/(float)affordableWithGrubs.Count;
+		float chanceOfGrubs		= (float)(outOfReachWithCoins.Count-freeItemCount)/(float)outOfReachWithGrubs.Count;
 
 		if(chanceOfGrubs >= 1)
 			_usePremium		= false;
@@ -583,10 +583,10 @@ public class FlashSale : MonoBehaviour {
 
 		// A list must have more than 5 items to be used; otherwise the pick comes from every
 		// allowed item.
-		if(_usePremium && affordableWithGrubs.Count > 5)
-			listToChooseFrom	= affordableWithGrubs;
-		else if(!_usePremium && affordableWithCoins.Count > 5)
-			listToChooseFrom	= affordableWithCoins;
+		if(_usePremium && outOfReachWithGrubs.Count > 5)
+			listToChooseFrom	= outOfReachWithGrubs;
+		else if(!_usePremium && outOfReachWithCoins.Count > 5)
+			listToChooseFrom	= outOfReachWithCoins;
 		else
 			listToChooseFrom	= allItems;
 
