@@ -109,25 +109,25 @@ public class DailyRewardsPopup : MonoBehaviour
     private void Checkin()
     {
         var today = DateTime.Now;
-        var tYear = today.Year - this.firstCheckInTime.Year;
-        var tDay = this.firstCheckInTime.DayOfYear;
-        var td = today.DayOfYear;
+        var yearsSinceFirstCheckIn = today.Year - this.firstCheckInTime.Year;
+        var firstCheckInDayOfYear = this.firstCheckInTime.DayOfYear;
+        var todayDayOfYear = today.DayOfYear;
 
-        if (tYear > 1)
+        if (yearsSinceFirstCheckIn > 1)
             GameState.Instance.DRConsecutiveRewards = -1;
-        else if (tYear > 0)
+        else if (yearsSinceFirstCheckIn > 0)
         {
-            if (td + GameState.Instance.DaysLeftInCheckinYear > 6)
+            if (todayDayOfYear + GameState.Instance.DaysLeftInCheckinYear > 6)
                 GameState.Instance.DRConsecutiveRewards = -1;
             else
             {
-                GameState.Instance.DRConsecutiveRewards = td + GameState.Instance.DaysLeftInCheckinYear;
+                GameState.Instance.DRConsecutiveRewards = todayDayOfYear + GameState.Instance.DaysLeftInCheckinYear;
             }
         }
-        else if (td - tDay > 6)
+        else if (todayDayOfYear - firstCheckInDayOfYear > 6)
             GameState.Instance.DRConsecutiveRewards = -1;
         else
-            GameState.Instance.DRConsecutiveRewards = td - tDay;
+            GameState.Instance.DRConsecutiveRewards = todayDayOfYear - firstCheckInDayOfYear;
 
     }
 
@@ -140,9 +140,9 @@ public class DailyRewardsPopup : MonoBehaviour
         if (lastRewardTime == new DateTime(0))
         {
             firstCheckInTime = DateTime.Now;
-            var p = new DateTime(firstCheckInTime.Year, 12, 31);
+            var lastDayOfYear = new DateTime(firstCheckInTime.Year, 12, 31);
             // Days from the first check-in to Dec 31, counting leap years, e.g. Dec 29 gives 2.
-            GameState.Instance.DaysLeftInCheckinYear = p.DayOfYear - firstCheckInTime.DayOfYear;
+            GameState.Instance.DaysLeftInCheckinYear = lastDayOfYear.DayOfYear - firstCheckInTime.DayOfYear;
 
         }
         // Order matters: the slot must be computed before the buttons and the queue read it.
@@ -184,9 +184,9 @@ public class DailyRewardsPopup : MonoBehaviour
         // Buys at most one day: the first unclaimed slot, for 100 coins, then stops.
         for (int i = 0; i < 7; i++)
         {
-            var flag = GameState.Instance.GetDailyRewardRecord(i);
+            var claimed = GameState.Instance.GetDailyRewardRecord(i);
 
-            if (flag == false)
+            if (claimed == false)
             {
                 if (GameState.Instance.Coins >= 100)
                 {
@@ -251,8 +251,8 @@ public class DailyRewardsPopup : MonoBehaviour
 
         for (int i = 0; i < 7; i++)
         {
-            bool flag = GameState.Instance.GetDailyRewardRecord(i);
-            if (flag == false)
+            bool claimed = GameState.Instance.GetDailyRewardRecord(i);
+            if (claimed == false)
             {
                 // The buy button shows only if the first unclaimed slot lies before today, or the
                 // streak is broken.
@@ -270,8 +270,8 @@ public class DailyRewardsPopup : MonoBehaviour
         {
 			if(i == _today)
 			{
-				bool flag = GameState.Instance.GetDailyRewardRecord(i);
-	            if (flag == true)
+				bool claimed = GameState.Instance.GetDailyRewardRecord(i);
+	            if (claimed == true)
                 {
 					rewardButtonGameObject.SetActive(false);
                 }
@@ -299,22 +299,22 @@ public class DailyRewardsPopup : MonoBehaviour
     //queues the rewards window if any reward is still unclaimed.
     private void determineRewards()
     {
-        var flag = false;
+        var rewardWaiting = false;
         for (int i = 0; i < 7; i++)
         {
-            var f = GameState.Instance.GetDailyRewardRecord(i);
-            if (f == false)
+            var claimed = GameState.Instance.GetDailyRewardRecord(i);
+            if (claimed == false)
             {
                 // Uses <= so today's own unclaimed slot also queues the window, unlike the
                 // buy-button check.
                 if (GameState.Instance.DRConsecutiveRewards == -1 || i <= GameState.Instance.DRConsecutiveRewards)
                 {
-                    flag = true;
+                    rewardWaiting = true;
                     break;
                 }
             }
         }
-        if (flag)
+        if (rewardWaiting)
         {
             PopupQueue.addToQueue(this, "displayRewards", null);
         }
@@ -359,13 +359,13 @@ public class DailyRewardsPopup : MonoBehaviour
         // Assumes rewardItems has at least as many entries as rewoards.
         for (int i = 0; i < rewoards.Count; i++)
         {
-            bool b = false;
+            bool isToday = false;
             if (i == _today)
             {
-                b = true;
+                isToday = true;
                 todaysReward = rewoards[i];
             }
-            rewardItems[i].UpdateItem(rewoards[i], b, GameState.Instance.GetDailyRewardRecord(i));
+            rewardItems[i].UpdateItem(rewoards[i], isToday, GameState.Instance.GetDailyRewardRecord(i));
         }
 
         //display the popup window
