@@ -40,10 +40,10 @@ public class RewardItem : MonoBehaviour
 	
 	private GameObject getIcon(GameObject gObject)
 	{
-		StoreItem storeICon = gObject.GetComponent<StoreItem>();
-		if(storeICon)
+		StoreItem storeItem = gObject.GetComponent<StoreItem>();
+		if(storeItem)
 		{
-			return (GameObject)Instantiate(storeICon.Icon);
+			return (GameObject)Instantiate(storeItem.Icon);
 		}
 		
 		CurrencyReward currency = gObject.GetComponent<CurrencyReward>();
@@ -58,10 +58,10 @@ public class RewardItem : MonoBehaviour
 	
 	private string getRewardName(GameObject gObject)
 	{
-		StoreItem storeICon = gObject.GetComponent<StoreItem>();
-		if(storeICon)
+		StoreItem storeItem = gObject.GetComponent<StoreItem>();
+		if(storeItem)
 		{
-			return storeICon.ItemName;
+			return storeItem.ItemName;
 		}
 		
 		CurrencyReward currency = gObject.GetComponent<CurrencyReward>();
