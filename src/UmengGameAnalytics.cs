@@ -111,14 +111,14 @@ public class UmengGameAnalytics : MonoBehaviour
 		}
 	}		
 
-	public void PayApp(double nMoney, double num)
+	public void PayApp(double cash, double coin)
 	{
 		if (Application.platform == RuntimePlatform.Android && IsReachability)
 		{
 			if (isInit == false)
 				InitializeApp();
 			
-			GA.Pay(nMoney,(int)PaySdk.Instance.GetPlatform,num);
+			GA.Pay(cash,(int)PaySdk.Instance.GetPlatform,coin);
 		}
 	}
 
