@@ -51,27 +51,27 @@ public class StatsPanel : MonoBehaviour
     public void OnDisplayed() {
         CurrentCoinsText.Text = GameState.Instance.Coins.ToString("n0");
         CurrentGrubsText.Text = GameState.Instance.GrubCount.ToString();
-        string text = GameState.Instance.CurrentLevel.ToString();
+        string levelText = GameState.Instance.CurrentLevel.ToString();
         if (GameState.Instance.CurrentLevel == 75) {
-            var text2 = text;
-            text = text2 + " " + Localization.instance.Get("Generic.Max");
+            var text2 = levelText;
+            levelText = text2 + " " + Localization.instance.Get("Generic.Max");
         }
-        MultiplierText.Text = text;
+        MultiplierText.Text = levelText;
         HighestScoreText.Text = GameState.Instance.HighestScore.ToString("n0");
         LongestRunText.Text = GameState.Instance.LongestRun.ToString("n0") + " m";
         MostCoinsText.Text = GameState.Instance.MostCoins.ToString("n0");
         TotalGamesText.Text = GameState.Instance.TotalGames.ToString("n0");
         TotalDistanceText.Text = GameState.Instance.TotalDistance.ToString("n0") + " m";
         TotalCoinsText.Text = GameState.Instance.TotalCoins.ToString("n0");
-        long num = this.gameState.CurrentLevel * this.gameState.CurrentLevel * this.gameState.CurrentLevel + 500L * this.gameState.CurrentLevel;
-        float num2 = this.gameState.DistanceInCurrentLevel / (float)num;
+        long currentGoalDistance = this.gameState.CurrentLevel * this.gameState.CurrentLevel * this.gameState.CurrentLevel + 500L * this.gameState.CurrentLevel;
+        float levelProgress = this.gameState.DistanceInCurrentLevel / (float)currentGoalDistance;
         if (this.gameState.CurrentLevel == 75) {
-            num2 = 1f;
+            levelProgress = 1f;
         }
-        Vector3 vector = iTween.PointOnPath(GameOverPanel.LocalPathPoints, num2);
-        Vector3 vector2 = this.GreenHillGameObject.transform.localToWorldMatrix.MultiplyPoint3x4(vector);
-        vector2.x -= 30f;
-        this.GryllsGameObject.transform.position = vector2;
+        Vector3 pathPoint = iTween.PointOnPath(GameOverPanel.LocalPathPoints, levelProgress);
+        Vector3 gryllsPosition = this.GreenHillGameObject.transform.localToWorldMatrix.MultiplyPoint3x4(pathPoint);
+        gryllsPosition.x -= 30f;
+        this.GryllsGameObject.transform.position = gryllsPosition;
         Vector3 position = this.GryllsGameObject.transform.position;
         position.y += 0.05f;
         this.GryllsGameObject.transform.position = position;
@@ -83,15 +83,15 @@ public class StatsPanel : MonoBehaviour
             this.NextLevelDistanceText.Text = string.Empty;
         }
         else {
-            this.NextLevelDistanceText.Text = (num - this.gameState.DistanceInCurrentLevel) + " m";
+            this.NextLevelDistanceText.Text = (currentGoalDistance - this.gameState.DistanceInCurrentLevel) + " m";
         }
-        int num3 = LayerMask.NameToLayer("Mask");
-        this.LevelMeterMask.layer = num3;
-        this.GreenHillGameObject.layer = num3;
-        this.TopBGGameObject.layer = num3;
+        int maskLayer = LayerMask.NameToLayer("Mask");
+        this.LevelMeterMask.layer = maskLayer;
+        this.GreenHillGameObject.layer = maskLayer;
+        this.TopBGGameObject.layer = maskLayer;
         int childCount = this.TopBGGameObject.transform.GetChildCount();
         for (int i = 0; i < childCount; i++) {
-            this.TopBGGameObject.transform.GetChild(i).gameObject.layer = num3;
+            this.TopBGGameObject.transform.GetChild(i).gameObject.layer = maskLayer;
         }
         this.LevelMeterMask.transform.localPosition = GryllsGameObject.transform.localPosition;
     }
