@@ -53,8 +53,7 @@ public class StatsPanel : MonoBehaviour
         CurrentGrubsText.Text = GameState.Instance.GrubCount.ToString();
         string levelText = GameState.Instance.CurrentLevel.ToString();
         if (GameState.Instance.CurrentLevel == 75) {
-            var text2 = levelText;
-            levelText = text2 + " " + Localization.instance.Get("Generic.Max");
+            levelText = levelText + " " + Localization.instance.Get("Generic.Max");
         }
         MultiplierText.Text = levelText;
         HighestScoreText.Text = GameState.Instance.HighestScore.ToString("n0");
