@@ -52,7 +52,7 @@ public class StatsPanel : MonoBehaviour
         CurrentCoinsText.Text = GameState.Instance.Coins.ToString("n0");
         CurrentGrubsText.Text = GameState.Instance.GrubCount.ToString();
         string levelText = GameState.Instance.CurrentLevel.ToString();
-        if (GameState.Instance.CurrentLevel == 75) {
+        if (GameState.Instance.CurrentLevel == GameState.MaxLevel) {
             levelText = levelText + " " + Localization.instance.Get("Generic.Max");
         }
         MultiplierText.Text = levelText;
@@ -64,7 +64,7 @@ public class StatsPanel : MonoBehaviour
         TotalCoinsText.Text = GameState.Instance.TotalCoins.ToString("n0");
         long currentGoalDistance = this.gameState.CurrentLevel * this.gameState.CurrentLevel * this.gameState.CurrentLevel + 500L * this.gameState.CurrentLevel;
         float levelProgress = this.gameState.DistanceInCurrentLevel / (float)currentGoalDistance;
-        if (this.gameState.CurrentLevel == 75) {
+        if (this.gameState.CurrentLevel == GameState.MaxLevel) {
             levelProgress = 1f;
         }
         Vector3 pathPoint = iTween.PointOnPath(GameOverPanel.LocalPathPoints, levelProgress);
@@ -78,7 +78,7 @@ public class StatsPanel : MonoBehaviour
         if (aspectRatioScaler) {
             aspectRatioScaler.ApplyModifications();
         }
-        if (this.gameState.CurrentLevel == 75) {
+        if (this.gameState.CurrentLevel == GameState.MaxLevel) {
             this.NextLevelDistanceText.Text = string.Empty;
         }
         else {
