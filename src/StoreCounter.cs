@@ -26,11 +26,11 @@ public class StoreCounter : MonoBehaviour
         if (this.lastCoinCheckValue == GameState.Instance.Coins && this.lastPremiumCheckValue == GameState.Instance.GrubCount) {//如果金币与糖果都没有变化，则不进行更新
             return;
         }
-        int num = this.storePanel.ScrollList.sceneItems.Length;//获取物品总数
+        int itemCount = this.storePanel.ScrollList.sceneItems.Length;//获取物品总数
         this.lastCoinCheckValue = GameState.Instance.Coins;
         this.lastPremiumCheckValue = GameState.Instance.GrubCount;
-        int num2 = 0;
-        for (int i = 0; i < num; i++) {//逐一物品进行验证
+        int affordableCount = 0;
+        for (int i = 0; i < itemCount; i++) {//逐一物品进行验证
             GameObject gameObject = this.storePanel.ScrollList.sceneItems[i];
             if (gameObject) {
                 StoreItem component = gameObject.GetComponent<StoreItem>();
@@ -38,21 +38,21 @@ public class StoreCounter : MonoBehaviour
                     if (component.Type == StoreItem.ItemType.PowerUp) {//如果物品分类是能力提高，就检查是否升级等级是否够买过
                         int cost = StoreItem.MeterCosts[GameState.Instance.GetInt(component.SaveKey)];
                         if (this.lastCoinCheckValue >= (long)cost && cost > 0) {
-                            num2++;
+                            affordableCount++;
                         }
                     }
                     else if (this.lastCoinCheckValue >= (long)component.Cost && component.Cost > 0) {//是否可以用金币购买
-                        num2++;
+                        affordableCount++;
                     }
                     else if (this.lastPremiumCheckValue >= (long)component.GrubCost && component.GrubCost > 0) {//是否可以用糖果购买
-                        num2++;
+                        affordableCount++;
                     }
                 }
             }
         }
-        this.countText.Text = num2.ToString();//文本数字显示
+        this.countText.Text = affordableCount.ToString();//文本数字显示
         Vector3 localPosition = base.gameObject.transform.localPosition;
-        localPosition.z = ((num2 != 0) ? -0.5f : 1000f);
+        localPosition.z = ((affordableCount != 0) ? -0.5f : 1000f);
         base.gameObject.transform.localPosition = localPosition;
     }
 
