@@ -21,7 +21,7 @@ public class ObjectivesPanel : MonoBehaviour
 			GameObject obj = (GameObject)Instantiate(ItemPrefab);
 			ObjectiveItem item = obj.GetComponent<ObjectiveItem>();
 			
-			GameState.SaveKey saveKey = (GameState.SaveKey)(29 + i);
+			GameState.SaveKey saveKey = (GameState.SaveKey)(GameState.FirstObjectiveIndex + i);
 			
 			item.TitleText.Text			= GameState.Instance.GetObjectiveTitle(saveKey);
 			item.DescriptionText.Text	= GameState.Instance.GetObjectiveDescription(saveKey);
