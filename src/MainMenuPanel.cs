@@ -157,7 +157,7 @@ public class MainMenuPanel : MonoBehaviour
 	void ApplyAspectRatioModifications(GameObject _object)
 	{
 		AspectRatioScaler[] components = 
-			(AspectRatioScaler[])_object.GetComponents<AspectRatioScaler>();
+			_object.GetComponents<AspectRatioScaler>();
 		
 		foreach (AspectRatioScaler scaler in components)
 		{
