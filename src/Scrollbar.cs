@@ -6,7 +6,7 @@ public class Scrollbar : MonoBehaviour
         scrollbarTransform = base.transform;		
         float _aspect = (float)Screen.width / (float)Screen.height;
         Vector3 _position = scrollbarTransform.parent.localPosition;
-        _position.x *= _aspect / realsae;
+        _position.x *= _aspect / designAspectRatio;
         initialPosition = _position;
         scrollbarTransform.parent.localPosition = _position;
     }
@@ -30,7 +30,7 @@ public class Scrollbar : MonoBehaviour
 
     private const float end = -4.1f;
 
-    private const float realsae = 0.6666667f;
+    private const float designAspectRatio = 0.6666667f;
 	
     private const float start = 3.67f;
 
