@@ -283,27 +283,27 @@ public class StoreItem : MonoBehaviour
 			case ItemType.Character:
 			case ItemType.Gear:
 			case ItemType.Flag:
-				float zValueSplit = 0.0f;
-				float zValueLong = 0.0f;
+				float longBarZ = 0.0f;
+				float splitBarZ = 0.0f;
 
 				if( counter == 1 ) //already bought
 				{
-					zValueSplit = -1.0f;
-					zValueLong = -50.0f;
+					longBarZ = -1.0f;
+					splitBarZ = -50.0f;
 				}
 				else
 				{
-					zValueSplit = -50.0f;
-					zValueLong = -2.0f;
+					longBarZ = -50.0f;
+					splitBarZ = -2.0f;
 				}
 				
 				LongBuyBar.transform.localPosition = new Vector3( LongBuyBar.transform.localPosition.x,
 				                                                  LongBuyBar.transform.localPosition.y,
-				                                                  zValueSplit );
+				                                                  longBarZ );
 				
 				SplitBuyBar.transform.localPosition = new Vector3( SplitBuyBar.transform.localPosition.x,
 				                                                   SplitBuyBar.transform.localPosition.y,
-				                                                   zValueLong );
+				                                                   splitBarZ );
 				break;
 			default:
 				break;
