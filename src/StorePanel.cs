@@ -323,8 +323,8 @@ public class StorePanel : MonoBehaviour
 		
 			// The crate starts at 0.2 scale and eases with overshoot to 1 over 0.125 seconds;
 			// time-scale independence keeps it moving if the game is paused.
-			float toScale = 0.2f;
-			SupplyDropCrate.transform.localScale = new Vector3(toScale, toScale, toScale);
+			float initialScale = 0.2f;
+			SupplyDropCrate.transform.localScale = new Vector3(initialScale, initialScale, initialScale);
 			// And then animate it to look like it's popping it open..
 			TweenConfig cfg = new TweenConfig().
 					scale( new Vector3(1, 1, 1), false).
@@ -452,14 +452,14 @@ public class StorePanel : MonoBehaviour
 		{
 			IUIListObject obj = ScrollList.GetItem(i);
 
-			StoreItem crateWrapper = obj.gameObject.GetComponent<StoreItem>();
-			if (crateWrapper && crateWrapper.Type == StoreItem.ItemType.Wallpaper)
+			StoreItem storeItem = obj.gameObject.GetComponent<StoreItem>();
+			if (storeItem && storeItem.Type == StoreItem.ItemType.Wallpaper)
 			{
 				ScrollList.RemoveItem(i, true);
 				i--;
 			}
 			// also remove the wallpaper header
-			if (crateWrapper == null)
+			if (storeItem == null)
 			{
 				SpriteText wallPaperHeader = obj.gameObject.GetComponent<SpriteText>();
 				// The header is found by its exact displayed text, so localising or renaming it
