@@ -52,8 +52,8 @@ public class UIButtonForScrollList : UIActionBtn
         // If high priority controls start getting added, state update ordering needs to be considered and condition
         // can be updated to (s != CONTROL_STATE_DISABLED || m_ctrlState == CONTROL_STATE_ENABLED)
         if (!alwaysFinishActiveTransition ||
-            (prevTransition != transitions[2].list[0] && // CONTROL_STATE_PUSHED = 2 -> CONTROL_STATE_ENABLED
-            (prevTransition != transitions[2].list[1] || !prevTransition.IsRunning()))) // CONTROL_STATE_PUSHED = 2 -> CONTROL_STATE_OVER
+            (prevTransition != transitions[(int)CONTROL_STATE.CONTROL_STATE_PUSHED].list[0] && // CONTROL_STATE_PUSHED = 2 -> CONTROL_STATE_ENABLED
+            (prevTransition != transitions[(int)CONTROL_STATE.CONTROL_STATE_PUSHED].list[1] || !prevTransition.IsRunning()))) // CONTROL_STATE_PUSHED = 2 -> CONTROL_STATE_OVER
         {
 			// save prior state for use with transitions, etc...
 			int prevState = (int)m_ctrlState;
